@@ -1,8 +1,5 @@
 using System;
-using AudienceNetwork;
 using Torbedex.Net;
-using Google.Protobuf;
-using LitJson;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ATF.Message;
 using DG.Tweening;
-using Gaia;
-using NWsdk.model;
 using UnityEngine;
 using UnityEngine.UI;
 using YouYou;

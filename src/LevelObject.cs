@@ -1,6 +1,4 @@
-using ATF.Pathfinding;
 using UnityEngine;
-using Pathfinding;
 /// <summary>
 /// 这是关卡物体，在里面包含了方块、矿工、限制区、起点左边
 /// </summary>

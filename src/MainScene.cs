@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gaia;
 
 /// <summary>
 /// Adds no behaviour. Start and Update only forward to Scenebase.

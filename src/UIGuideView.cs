@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using UIKit;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

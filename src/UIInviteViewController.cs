@@ -1,4 +1,3 @@
-using UIKit;
 using UnityEngine;
 
 public class UIInviteViewController : BaseController

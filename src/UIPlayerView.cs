@@ -3,9 +3,7 @@ using System.Numerics;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using MyUtils;
 
-using ET;
 
 /// <summary>
 /// Profile screen: name, avatar, invite code and diamond balance, plus a popup for entering a

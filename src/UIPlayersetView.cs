@@ -2,9 +2,7 @@ using System.Numerics;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using MyUtils;
 
-using ET;
 
 /// <summary>
 /// Settings screen: player summary, text pages, version, support mail and log out.

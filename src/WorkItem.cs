@@ -1,4 +1,3 @@
-using DG.Tweening.Plugins.Core.PathCore;
 using Torbedex.Net;
 using System.Numerics;
 using UnityEngine;

@@ -1,7 +1,4 @@
 using Thrift.Protocol;
-using JsonFx.Json;
-using JsonFx.Serialization;
-using GALNONIX.Lib;
 using GALNONIX.Rpc.Serialize;
 
 namespace Thrift.Protocol

@@ -5,7 +5,6 @@ using GALNONIX.Rpc.Serialize;
 using Thrift.Transport;
 using GALNONIX.Rpc.Tcp.Util;
 using GALNONIX.Rpc.Util;
-using Thrift.Collections;
 
 namespace GALNONIX.Rpc.Tcp.Client.Duplex
 {
