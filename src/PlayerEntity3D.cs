@@ -14,7 +14,8 @@ public enum State3D
     idle = 1,
     run = 2,
     back=3,
-    attack=4
+    attack=4,
+    auto=5
 }
 /// <summary>
 /// A miner that loops: run to its dig point, mine, carry gold home, run again. While the player

@@ -1,0 +1,7 @@
+public enum LanguageType
+{
+    Chinese,
+    English,
+    German,
+    Spanish
+}
