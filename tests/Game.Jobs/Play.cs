@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+/// <summary>
+/// One game a test process, started as the host starts it (game server stand-in, Main on a GameObject),
+/// played through the host's commands.
+/// </summary>
+public static class Play
+{
+    private static GameHost host;
+
+    public static GameHost Host
+    {
+        get
+        {
+            if (host == null)
+            {
+                string root = Path.GetFullPath(Path.Combine(Here(), "..", ".."));
+                string data = Path.Combine(Path.GetTempPath(), "game-jobs-" + Guid.NewGuid().ToString("N"));
+                host = new GameHost(data, Path.Combine(root, "Resources")) { FrameSleepMs = 1 };
+                host.Start();
+            }
+            return host;
+        }
+    }
+
+    private static string Here([CallerFilePath] string file = "")
+    {
+        return Path.GetDirectoryName(file);
+    }
+
+    public static string Do(string command)
+    {
+        return Host.Execute(command);
+    }
+
+    public static bool Until(Func<bool> condition, float seconds = 30)
+    {
+        return Host.RunUntil(condition, seconds);
+    }
+
+    public static bool Shown(ViewDef view)
+    {
+        return ViewManager.Ins.isShow(view);
+    }
+
+    /// <summary>Logs in from the login view (consent ticked) and waits for the main screen.</summary>
+    public static Player LoggedIn()
+    {
+        Player player = PlayerManager.Ins.Player;
+        if (!player.isStart)
+        {
+            Until(() => Shown(ViewDef.UILoginView) || player.isStart);
+            if (!player.isStart)
+            {
+                if (GameHost.Find("btn_accept/img_duihao") == null)
+                {
+                    Do("press btn_accept");
+                }
+                Do("press btn_log");
+                Until(() => player.isStart);
+            }
+        }
+        return player;
+    }
+}
