@@ -5,6 +5,8 @@ using UnityEngine.UI;
 public class MainTest : MonoBehaviour
 {
 	public Text txt;
+	// Base address of the test server, ending in "/"; the run sets it.
+	public static string serverUrl = "";
 
 	[System.Obsolete]
 	private void Start()
@@ -15,7 +17,7 @@ public class MainTest : MonoBehaviour
 		wWWForm.AddField("icon", "face-n");
 		wWWForm.AddField("currentEntityID", 6);
 		// Runs as a coroutine, so Start returns without waiting for the reply.
-		StartCoroutine(SendGet("http://192.168.0.103:8888/leap/public/api/crontab/rank"));
+		StartCoroutine(SendGet(serverUrl + "leap/public/api/crontab/rank"));
 	}
 
 	private void Update()

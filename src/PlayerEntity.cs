@@ -457,6 +457,7 @@ public class PlayerEntity : EntityBase
                 }
                 if (smear == null)
                 {
+                    smear = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Skill/smear")).AddComponent<EntityBase>();
                     smearS.Add(smear);
                 }
                 smear.gameObject.SetActive(true);

@@ -1,0 +1,7 @@
+/// <summary>
+/// 实体类型
+/// </summary>
+public enum EntityType
+{
+    player,
+}
