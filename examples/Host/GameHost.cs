@@ -35,6 +35,7 @@ public class GameHost
         var uri = new Uri(ServerUrl);
         Engine.HostMap["game.example"] = uri.Host + ":" + uri.Port;
         APP.Ins.httpAddress = new HttpServerAddress(ServerUrl);
+        MainTest.serverUrl = ServerUrl;
     }
 
     /// <summary>Puts the start script on a GameObject, as the first scene would.</summary>
