@@ -15,7 +15,7 @@ public class ConnectManager : SingletonObject<ConnectManager>
     int failuerCount;
     public void OnConnection()
     {
-        string pkServer = "";
+        string pkServer = UpdateManager.Ins.verData.rpcEndpoint;
         if (string.IsNullOrEmpty(pkServer))
         {
             Debug.LogError("UpdateManager.Ins.verData.data.rpcEndpoint is NullorEmpty!");

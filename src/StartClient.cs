@@ -9,6 +9,9 @@ public class StartClient : MonoBehaviour
     bool isConnected = false;
     public GameObject playerPrefab;
     RpcDuplexClient rpcClient;
+    // The server that connect() opens, set by the host.
+    public static string serverHost = "";
+    public static int serverPort = 34;
     // Start is called before the first frame update
     void Start()
     {
@@ -49,7 +52,7 @@ public class StartClient : MonoBehaviour
         {
             //监听
             rpcClient.Callback(new MyCallback());
-            bool success = rpcClient.Connect("", 34);
+            bool success = rpcClient.Connect(serverHost, serverPort);
             Debug.Log("login success:" + success);
             if (success)
             {

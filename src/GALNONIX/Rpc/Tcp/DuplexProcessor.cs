@@ -1,5 +1,6 @@
 using System;
 using GALNONIX.Rpc.Serialize;
+using GALNONIX.Rpc.Tcp.Client.Duplex;
 using GALNONIX.Rpc.Util;
 using Thrift;
 using Thrift.Protocol;

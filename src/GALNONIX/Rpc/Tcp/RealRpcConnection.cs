@@ -10,6 +10,7 @@ using GALNONIX.Rpc.Util;
 using Thrift.Protocol;
 using Thrift.Transport;
 using UnityEngine;
+using Object = System.Object;
 
 namespace GALNONIX.Rpc.Tcp {
 	public delegate void OnDisconnection(RealRpcConnection conn);
@@ -116,6 +117,9 @@ namespace GALNONIX.Rpc.Tcp {
 		this.position = position;
 		this.type = type;
 		proto = Connect(remoteAddress, remotePort);
+		// The reader is queued only after proto is set, because ReadMessage stops as soon as it
+		// sees a null proto.
+		ThreadPool.QueueUserWorkItem(new WaitCallback(ReadMessage), this);
 	}
 
 		private TProtocol Connect (string address, int port)
@@ -125,11 +129,6 @@ namespace GALNONIX.Rpc.Tcp {
 			 TSocket rpctransport = new TSocket(address, port);
 			rpctransport.Open();
 			 TBinaryProtocol binaryProtocol = new TBinaryProtocol (new BufferIOStreamTransport(rpctransport));
-			// The reader is queued before proto is assigned. ReadMessage can therefore see a null
-			// proto and exit at once, which closes this connection and removes it from the
-			// manager.
-			ThreadPool.QueueUserWorkItem(new WaitCallback(ReadMessage), this);
-
 			return binaryProtocol;
 		}
 
@@ -280,7 +279,7 @@ namespace GALNONIX.Rpc.Tcp {
 			}
 				
 			// Fails the pending calls of all TCP connections because the table is shared.
-			IDictionaryEnumerator rospEnum = transMap.GetEnumerator ();
+			IDictionaryEnumerator rospEnum = ((Hashtable)transMap.Clone()).GetEnumerator ();
 			while (rospEnum.MoveNext()) { 
 				RpcDuplexClientTransaction clientTransaction = (RpcDuplexClientTransaction)rospEnum.Value;
 	

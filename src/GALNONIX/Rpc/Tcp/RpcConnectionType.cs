@@ -30,6 +30,11 @@ namespace GALNONIX.Rpc.Tcp
         /// </summary>
         UNKNOW = 4,
 
+        /// <summary>
+        /// 非阻塞TCP(同DUPLEX走TCP)
+        /// </summary>
+        TCP_NONBLOCK = 5,
+
 
     }
 }

@@ -282,7 +282,7 @@ namespace GALNONIX.Rpc.Udp {
 			// Because transMap is shared, this fails the pending calls of every UDP connection,
 			// not just this one. Each failure is caught so one bad callback does not stop the
 			// rest.
-			IDictionaryEnumerator rospEnum = transMap.GetEnumerator ();
+			IDictionaryEnumerator rospEnum = ((Hashtable)transMap.Clone()).GetEnumerator ();
 			while (rospEnum.MoveNext()) { 
 				RpcDuplexClientTransaction clientTransaction = (RpcDuplexClientTransaction)rospEnum.Value;
 	

@@ -74,7 +74,7 @@ namespace GALNONIX.Rpc.Tcp.Client.Duplex
         /// Service, Invoke and OnDisconnection need a prior successful Connect. Before Connect and
         /// after Close, conn is null.
         /// </summary>
-        public void Service(String serviceMethodName, Object[] args)
+        public void Service(String serviceMethodName, params Object[] args)
         {
             conn.Service(serviceMethodName, args);
         }

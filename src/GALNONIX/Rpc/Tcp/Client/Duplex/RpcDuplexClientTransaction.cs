@@ -114,9 +114,9 @@ namespace GALNONIX.Rpc.Tcp.Client.Duplex
                 {
                     UnityEngine.Debug.Log("Invoke client callback");
                     RpcResult rs = new RpcResult(trans.Response);
-                    // BeginInvoke hands the callback to yet another thread. Exceptions thrown by
-                    // the callback don't reach this catch.
-                    trans.Callback.BeginInvoke(rs, null, null);
+                    // Already on a pool thread (RecResponse queued this), so the callback is
+                    // called here; exceptions it throws are logged by this catch.
+                    trans.Callback(rs);
                 }
                 else
                 {
