@@ -18,6 +18,7 @@ public class GameHost
     public int FrameSleepMs = 33;
     public string ServerUrl;
     public GameServer.GameServerApp Server;
+    public PkServer.PkServerApp PkServer;
 
     public GameHost(string dataDir, string resourcesDir, string serverUrl = null)
     {
@@ -27,9 +28,14 @@ public class GameHost
         Engine.StreamingAssetsPath = dataDir;
         Engine.ResourcesPath = resourcesDir;
         ServerUrl = serverUrl;
+        PkServer = new PkServer.PkServerApp();
+        PkServer.Start();
+        StartClient.serverHost = "127.0.0.1";
+        StartClient.serverPort = PkServer.TcpPort;
         if (ServerUrl == null)
         {
             Server = new GameServer.GameServerApp(resourcesDir);
+            Server.RpcEndpoint = "127.0.0.1:" + PkServer.UdpPort;
             ServerUrl = Server.Start(0);
         }
         var uri = new Uri(ServerUrl);
@@ -81,6 +87,7 @@ public class GameHost
         {
             Server.Stop();
         }
+        PkServer.Stop();
     }
 
     /// <summary>
