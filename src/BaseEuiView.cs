@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// 界面基类。The constructor instantiates the prefab Resources/Prefabs/UI/&lt;ViewDef name&gt; under
-/// the canvas of its layer, hidden. ViewManager.register runs initUI at once, so a controller may
-/// call the view before it is first opened. open shows the Frame and runs initData; close hides it.
+/// the canvas of its layer, hidden. ViewManager.register runs initUI and initData once, so a controller
+/// may call the view before it is first opened. open shows the Frame; close hides it.
 /// </summary>
 public class BaseEuiView
 {
@@ -41,7 +41,6 @@ public class BaseEuiView
         // 打开的界面放到本层最上面
         Frame.transform.SetAsLastSibling();
         Frame.SetActive(true);
-        initData();
     }
 
     public virtual void close(params object[] args)

@@ -48,6 +48,8 @@ public class Main : MonoBehaviour
                 new UIInviteViewController();
                 new UIPlayersetViewController();
                 new UITextViewController();
+                // 登录界面的飘字（136）也要显示，同 APP.Restart
+                ViewManager.Ins.open(ViewDef.UIFlywordsView);
                 ShareMng.Ins.GetAuthorizeInfo();
             });
         });

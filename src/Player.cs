@@ -364,7 +364,7 @@ public class Player
         }
     }
 
-    public RandomRewardCount randomRewardCount { get; set; }
+    public RandomRewardCount randomRewardCount { get; set; } = new RandomRewardCount();
     public List<string> randomRewardList { get; set; }
 
     public bool IsAuto

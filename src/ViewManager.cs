@@ -35,6 +35,7 @@ public class ViewManager : BaseClass<ViewManager>
     {
         views[id] = view;
         view.initUI();
+        view.initData();
     }
 
     /// <summary>

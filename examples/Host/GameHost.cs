@@ -53,10 +53,51 @@ public class GameHost
     public void Frame()
     {
         Engine.Frame(FrameTime);
+        Physics();
         if (FrameSleepMs > 0)
         {
             Thread.Sleep(FrameSleepMs);
         }
+    }
+
+    /// <summary>Colliders closer than this touch, for the host's trigger physics.</summary>
+    public float TriggerRadius = 1f;
+    private HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+    /// <summary>
+    /// The host's physics: two active colliders closer than TriggerRadius touch; each object gets OnTriggerEnter,
+    /// OnTriggerStay and OnTriggerExit with the other's collider, as Unity's triggers do.
+    /// </summary>
+    private void Physics()
+    {
+        List<Collider> colliders = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Collider>())
+            .Where(c => c.enabled).ToList();
+        var now = new HashSet<(Collider, Collider)>();
+        for (int i = 0; i < colliders.Count; i++)
+        {
+            for (int j = i + 1; j < colliders.Count; j++)
+            {
+                if (Vector3.Distance(colliders[i].transform.position, colliders[j].transform.position) < TriggerRadius)
+                {
+                    now.Add((colliders[i], colliders[j]));
+                }
+            }
+        }
+        foreach (var pair in now)
+        {
+            Trigger(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+        }
+        foreach (var pair in touching.Where(p => !now.Contains(p) && p.Item1 != null && p.Item2 != null))
+        {
+            Trigger(pair, "OnTriggerExit");
+        }
+        touching = now;
+    }
+
+    private static void Trigger((Collider, Collider) pair, string message)
+    {
+        pair.Item1.gameObject.SendMessage(message, pair.Item2, SendMessageOptions.DontRequireReceiver);
+        pair.Item2.gameObject.SendMessage(message, pair.Item1, SendMessageOptions.DontRequireReceiver);
     }
 
     public void Run(float seconds)
@@ -133,7 +174,7 @@ public class GameHost
                 new GameObject(arg2 == "" ? arg1 : arg2).AddComponent(type);
                 return "spawned " + arg1;
             case "send":
-                Need(arg1).SendMessage(arg2);
+                Need(arg1).SendMessage(arg2, null, SendMessageOptions.DontRequireReceiver);
                 return "sent " + arg2;
             default:
                 return "unknown command: " + parts[0];
@@ -169,8 +210,9 @@ public class GameHost
         }
         if (handlers.Count == 0)
         {
-            go.SendMessage("OnMouseDown");
-            go.SendMessage("OnMouseUp");
+            Point(go);
+            go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
         }
         return "tapped " + PathOf(go);
     }
@@ -178,14 +220,21 @@ public class GameHost
     /// <summary>The host's physics for a drag: press on the object, its trigger meets the target's collider, release.</summary>
     private string Drag(GameObject go, GameObject target)
     {
-        go.SendMessage("OnMouseDown");
+        Point(go);
+        go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
         Frame();
         Collider collider = Components<Collider>(target).FirstOrDefault() ?? target.AddComponent<Collider>();
-        go.SendMessage("OnTriggerEnter", collider);
+        go.SendMessage("OnTriggerEnter", collider, SendMessageOptions.DontRequireReceiver);
         Frame();
-        go.SendMessage("OnMouseUp");
+        go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
         Frame();
         return "dragged " + PathOf(go) + " onto " + PathOf(target);
+    }
+
+    /// <summary>The pointer goes to where the object is on screen.</summary>
+    private static void Point(GameObject go)
+    {
+        Engine.MousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
     }
 
     private static IEnumerable<T> Components<T>(GameObject go)
@@ -194,14 +243,17 @@ public class GameHost
     }
 
     /// <summary>
-    /// The first active object whose name is the path's last part and whose ancestors hold the other parts in order.
+    /// The first active object whose name is the path's last part and whose ancestors hold the other parts in order;
+    /// "PATH#N" takes the N-th such object.
     /// </summary>
     public static GameObject Find(string path)
     {
-        string[] names = path.Split('/');
+        int hash = path.LastIndexOf('#');
+        int skip = hash > 0 ? int.Parse(path.Substring(hash + 1)) - 1 : 0;
+        string[] names = (hash > 0 ? path.Substring(0, hash) : path).Split('/');
         foreach (GameObject root in Engine.Roots)
         {
-            GameObject found = Find(root.transform, names);
+            GameObject found = Find(root.transform, names, ref skip);
             if (found != null)
             {
                 return found;
@@ -210,19 +262,19 @@ public class GameHost
         return null;
     }
 
-    private static GameObject Find(Transform t, string[] names)
+    private static GameObject Find(Transform t, string[] names, ref int skip)
     {
         if (!t.gameObject.activeSelf)
         {
             return null;
         }
-        if (t.name == names[names.Length - 1] && Matches(t.parent, names, names.Length - 2))
+        if (t.name == names[names.Length - 1] && Matches(t.parent, names, names.Length - 2) && skip-- == 0)
         {
             return t.gameObject;
         }
         for (int i = 0; i < t.childCount; i++)
         {
-            GameObject found = Find(t.GetChild(i), names);
+            GameObject found = Find(t.GetChild(i), names, ref skip);
             if (found != null)
             {
                 return found;

@@ -33,6 +33,12 @@ namespace GameServer
 
         private readonly string resourcesDir;
         private readonly Dictionary<int, PlayerState> players = new Dictionary<int, PlayerState>();
+
+        /// <summary> Whether the player logged off since the last sign-in. </summary>
+        public bool LoggedOff(int playerId)
+        {
+            return players.TryGetValue(playerId, out PlayerState p) && p.loggedOff;
+        }
         private int nextId = 10001;
         private HttpListener listener;
         private Thread thread;
@@ -176,8 +182,8 @@ namespace GameServer
                     Sync(p, json);
                     return Json(true);
                 case "/player/logoff":
-                    // 注销账号: the account is gone; the same sign-in later makes a new player.
-                    players.Remove(p.id);
+                    // The player is logged off until the next sign-in; the account stays.
+                    p.loggedOff = true;
                     return Json(true);
                 case "/player/invite":
                     return Json(Invite(p, (string)json["parentCode"]));
@@ -265,6 +271,7 @@ namespace GameServer
             p.avata = (string)login["avata"];
             p.offLineSeconds = (int)(now - p.lastSeen).TotalSeconds;
             p.lastSeen = now;
+            p.loggedOff = false;
             p.NewDay(now, Rows("sign").Count);
             return p;
         }

@@ -18,6 +18,7 @@ namespace GameServer
         /// <summary> Miner level -> times bought (prices grow with it). </summary>
         public Dictionary<int, int> buyCounts = new Dictionary<int, int>();
         public int maxMinerLevel;
+        public bool loggedOff;
         public string inviteCode;
         /// <summary> The player whose code this player redeemed; 0 while none. </summary>
         public int parentId;

@@ -6,6 +6,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1,
+    }
+
     public sealed partial class GameObject : Object
     {
         internal Transform m_Transform;
@@ -150,15 +156,16 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, true);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, false);
+        public void SendMessage(string methodName) => SendMessage(methodName, null, true, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, false, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => SendMessage(methodName, value, value == null, options);
 
-        void SendMessage(string methodName, object value, bool noArg)
+        void SendMessage(string methodName, object value, bool noArg, SendMessageOptions options)
         {
             bool any = false;
             foreach (Component c in ComponentsSnapshot())
                 if (c is MonoBehaviour) any |= Engine.Invoke(c, methodName, noArg ? null : new[] { value });
-            if (!any) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // ---- finding ----

@@ -46,9 +46,14 @@ public static class Play
         return ViewManager.Ins.isShow(view);
     }
 
+    /// <summary>Whether the first login's press without the consent tick was refused with floating words 136.</summary>
+    public static bool RefusedWithoutTick;
+
     /// <summary>Logs in from the login view (consent ticked) and waits for the main screen.</summary>
     public static Player LoggedIn()
     {
+        // The host first: the Player, once made, fetches the legal texts through the host's settings.
+        Host.Frame();
         Player player = PlayerManager.Ins.Player;
         if (!player.isStart)
         {
@@ -57,6 +62,9 @@ public static class Play
             {
                 if (GameHost.Find("btn_accept/img_duihao") == null)
                 {
+                    // Without the consent tick the login view answers with floating words 136.
+                    Do("press btn_log");
+                    RefusedWithoutTick = Until(() => GameHost.Show("txt_fly").Contains(StrUtils.GetStr(136)), 5) && !player.isStart;
                     Do("press btn_accept");
                 }
                 Do("press btn_log");

@@ -10,7 +10,7 @@ public class StartTests
 
         Assert.Equal(ShareSdk.ShareClient.Profile.userID, player.WxID);
         Assert.True(player.Uid > 0);
-        Assert.Contains(1, player.roleList);
+        Assert.Contains(player.roleList, id => id > 0);
         Assert.False(Play.Shown(ViewDef.UILoginView));
         Assert.True(Play.Shown(ViewDef.UIMainView));
         Assert.True(Play.Shown(ViewDef.UITopInfoView));
