@@ -44,7 +44,8 @@ public class MainScreenJobsTests
         Assert.True(Vector3.Distance(miner.transform.position, scene.points[miner.index].position) <= 7);
         Assert.True(Play.Until(() => miner.currentState == State3D.back, 25));
         Assert.True(miner.beilouG.gameObject.activeSelf);
-        Assert.True(Play.Until(() => HomePhysics(player, scene) && miner.currentState == State3D.run, 20));
+        // The host's physics raises the home trigger when the miner gets there.
+        Assert.True(Play.Until(() => miner.currentState == State3D.run, 20));
 
         Assert.True(scene.goldList.Count(g => g.gameObject.activeSelf) > bursts);
         Assert.Equal(scene.points[miner.index].position, miner.targetPos);
@@ -360,21 +361,6 @@ public class MainScreenJobsTests
             config.rewardRate = rate;
         }
         Assert.True(Play.Shown(ViewDef.UISkinLevel));
-    }
-
-    /// <summary>
-    /// What the host's physics would do: a miner carrying gold that reaches home enters the home's trigger.
-    /// </summary>
-    private static bool HomePhysics(Player player, GameScene scene)
-    {
-        foreach (PlayerEntity3D miner in player.entitys.ToArray())
-        {
-            if (miner.currentState == State3D.back && Vector3.Distance(miner.transform.position, scene.home.position) < 3)
-            {
-                miner.gameObject.SendMessage("OnTriggerEnter", scene.home.GetComponent<Collider>());
-            }
-        }
-        return true;
     }
 
     private static bool Floated(int id)

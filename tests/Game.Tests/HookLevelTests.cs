@@ -17,6 +17,8 @@ public class HookLevelTests : System.IDisposable
 
     public HookLevelTests()
     {
+        // The Player these levels reach loads its legal texts from game.example: keep that on this machine.
+        Engine.HostMap["game.example"] = "127.0.0.1:9";
         Application.logMessageReceived += OnLog;
     }
 
