@@ -13,7 +13,6 @@ public class Main : MonoBehaviour
         APP.Ins.main = this;
         APP.Ins.CheckLanguage();
         ScenesManager.Ins.Init();
-        SingletonObject<EventMgrHelper>.Ins.ToString();
 
         new GameController();
     }

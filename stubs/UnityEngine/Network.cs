@@ -81,44 +81,8 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Networking
 {
-    public partial class DownloadHandler
+    // src only imports this namespace (Player.cs); nothing in it is called.
+    public partial class UnityWebRequest
     {
-        internal byte[] m_Data = new byte[0];
-        public byte[] data => m_Data;
-        public string text => Encoding.UTF8.GetString(m_Data);
-    }
-
-    public partial class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
-    public partial class UnityWebRequest : IDisposable
-    {
-        readonly WWWForm m_Form;
-        UnityWebRequestAsyncOperation m_Op;
-
-        UnityWebRequest(string url, WWWForm form) { this.url = url; m_Form = form; }
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, null);
-        public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, formData ?? new WWWForm());
-
-        public string url { get; }
-        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public string error { get; private set; }
-        public bool isDone => m_Op != null && m_Op.isDone;
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
-        {
-            m_Op = new UnityWebRequestAsyncOperation { webRequest = this };
-            Task.Run(async () =>
-            {
-                try { downloadHandler.m_Data = await WWW.Fetch(url, m_Form); }
-                catch (Exception e) { error = e.Message; }
-                finally { m_Op.progress = 1; m_Op.isDone = true; }
-            });
-            return m_Op;
-        }
-
-        public void Dispose() { }
     }
 }
