@@ -38,7 +38,6 @@ public class MainScreenJobsTests
         Player player = Ready();
         PlayerEntity3D miner = Miner(player, 1);
         GameScene scene = (GameScene)ScenesManager.Ins.scene;
-        int bursts = scene.goldList.Count(g => g.gameObject.activeSelf);
 
         Assert.True(Play.Until(() => miner.currentState == State3D.attack, 30));
         Assert.True(Vector3.Distance(miner.transform.position, scene.points[miner.index].position) <= 7);
@@ -47,7 +46,7 @@ public class MainScreenJobsTests
         // The host's physics raises the home trigger when the miner gets there.
         Assert.True(Play.Until(() => miner.currentState == State3D.run, 20));
 
-        Assert.True(scene.goldList.Count(g => g.gameObject.activeSelf) > bursts);
+        Assert.Contains(scene.goldList, g => g.gameObject.activeSelf && g.transform.position.x == miner.transform.position.x);
         Assert.Equal(scene.points[miner.index].position, miner.targetPos);
     }
 
