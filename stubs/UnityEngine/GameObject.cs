@@ -41,9 +41,11 @@ namespace UnityEngine
 
         internal static GameObject Placeholder(string name, bool inScene)
         {
-            // Editor-made objects are mostly UI, so a placeholder carries a RectTransform.
+            // Editor-made objects are mostly UI, so a placeholder carries a RectTransform; no layout is
+            // written, so it covers no screen area.
             var go = new GameObject(name, false) { m_Placeholder = true };
             go.ReplaceTransform();
+            ((RectTransform)go.m_Transform).sizeDelta = Vector2.zero;
             if (inScene) Engine.AddToScene(go);
             return go;
         }

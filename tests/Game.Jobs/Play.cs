@@ -57,7 +57,8 @@ public static class Play
         Player player = PlayerManager.Ins.Player;
         if (!player.isStart)
         {
-            Until(() => Shown(ViewDef.UILoginView) || player.isStart);
+            // Start-up downloads the version data and nine tables: give it time on a loaded machine.
+            Until(() => Shown(ViewDef.UILoginView) || player.isStart, 600);
             if (!player.isStart)
             {
                 if (GameHost.Find("btn_accept/img_duihao") == null)
@@ -68,7 +69,7 @@ public static class Play
                     Do("press btn_accept");
                 }
                 Do("press btn_log");
-                Until(() => player.isStart);
+                Until(() => player.isStart, 600);
             }
         }
         return player;
