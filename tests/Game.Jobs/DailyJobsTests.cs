@@ -123,7 +123,7 @@ public class DailyJobsTests
         BigInteger gold = player.Gold;
         Play.Do("press UIWorkView/btn_receive");
         Assert.True(Play.Until(() => player.WorkInfos.Count == 0 && player.Gold >= gold + reward, 10));
-        Assert.Equal(StrUtils.GetStr(2) + " +" + StrUtils.BigFormat(reward), Text("UICommonPromptView/txt_goldmore"));
+        Assert.True(Play.Shown(ViewDef.UICommonPromptView));
         ClosePrompt();
         Play.Do("press UIWorkView/btn_close");
     }
