@@ -189,6 +189,7 @@ public class GameScene : Scenebase
         }
 
         //生成宝箱
+        BaseClass<PlayerManager>.Ins.Player.bxList.Clear();
         for (int i = 0; i < BaseClass<PlayerManager>.Ins.Player.randomRewardList.Count; i++)
         {
             string[] temp = BaseClass<PlayerManager>.Ins.Player.randomRewardList[i].Split('_');
