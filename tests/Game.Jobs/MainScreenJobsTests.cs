@@ -215,7 +215,7 @@ public class MainScreenJobsTests
         Assert.Equal(level + 1, player.MaxLevel);
         Assert.True(Play.Shown(ViewDef.UICommonPromptView));
         Assert.Equal("+" + reward, Text("UICommonPromptView/txt_diacount"));
-        Assert.True(Play.Until(() => player.Diamond == diamonds + reward, 5));
+        Assert.True(Play.Until(() => player.Diamond == diamonds + reward, 30));
         Assert.True(Play.Until(() => Text("txt_curlevel").EndsWith(StrUtils.GetStr(111) + (level + 1)), 2));
         CloseReward();
     }

@@ -19,7 +19,7 @@ public static class Play
             {
                 string root = Path.GetFullPath(Path.Combine(Here(), "..", ".."));
                 string data = Path.Combine(Path.GetTempPath(), "game-jobs-" + Guid.NewGuid().ToString("N"));
-                host = new GameHost(data, Path.Combine(root, "Resources")) { FrameSleepMs = 1 };
+                host = new GameHost(data, Path.Combine(root, "Resources")) { FrameSleepMs = 3 };
                 host.Start();
             }
             return host;
