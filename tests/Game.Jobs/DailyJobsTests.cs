@@ -29,15 +29,15 @@ public class DailyJobsTests
         Play.Do("press UIPlayerView/btn_set");
 
         Play.Do("press UIPlayersetView/btn_xieyi");
-        Assert.Equal(StrUtils.GetStr(134), Text("UITextView/txt_title"));
-        Assert.Equal(File.ReadAllText(Path.Combine(Engine.ResourcesPath, "TermsOfService.txt")), Text("UITextView/txt_words"));
+        Assert.Equal(StrUtils.GetStr(134), Play.Text("UITextView/txt_title"));
+        Assert.Equal(File.ReadAllText(Path.Combine(Engine.ResourcesPath, "TermsOfService.txt")), Play.Text("UITextView/txt_words"));
         Play.Do("press UITextView/btn_close");
         Play.Do("press UIPlayersetView/btn_yinsi");
-        Assert.Equal(StrUtils.GetStr(135), Text("UITextView/txt_title"));
-        Assert.Equal(File.ReadAllText(Path.Combine(Engine.ResourcesPath, "PrivacyPolicy.txt")), Text("UITextView/txt_words"));
+        Assert.Equal(StrUtils.GetStr(135), Play.Text("UITextView/txt_title"));
+        Assert.Equal(File.ReadAllText(Path.Combine(Engine.ResourcesPath, "PrivacyPolicy.txt")), Play.Text("UITextView/txt_words"));
         Play.Do("press UITextView/btn_close");
         Play.Do("press UIPlayersetView/btn_question");
-        Assert.Equal(StrUtils.GetStr(66), Text("UITextView/txt_title"));
+        Assert.Equal(StrUtils.GetStr(66), Play.Text("UITextView/txt_title"));
         Assert.NotNull(GameHost.Find("UITextView/scr_question"));
         Assert.Null(GameHost.Find("UITextView/scr_wordsbg"));
 
@@ -59,14 +59,14 @@ public class DailyJobsTests
         Play.Do("press UISignView/btn_sign");
 
         Assert.True(Play.Until(() => player.Diamond == diamonds + reward, 10));
-        Assert.True(Play.Until(() => Text("UICommonPromptView/txt_diacount") == "+" + reward, 5));
+        Assert.True(Play.Until(() => Play.Text("UICommonPromptView/txt_diacount") == "+" + reward, 5));
         Transform item = GameHost.Find("UISignView/trs_sign").transform.GetChild(day);
         Assert.Equal(StrUtils.GetStr(36), Child<Text>(item, "txt_recstatus").text);
         Assert.True(Child<Image>(item, "img_duihao").gameObject.activeSelf);
-        Assert.Equal(StrUtils.GetStr(36), Text("UISignView/txt_sign"));
+        Assert.Equal(StrUtils.GetStr(36), Play.Text("UISignView/txt_sign"));
         Assert.True(Play.Until(() => GameHost.Find("btn_qiandao/img_qiandaored") == null, 1));
 
-        ClosePrompt();
+        Play.CloseReward();
         Play.Do("press UISignView/btn_sign");
         Play.Host.Run(1);
         Assert.Equal(diamonds + reward, player.Diamond);
@@ -88,17 +88,17 @@ public class DailyJobsTests
             Assert.True(Play.Until(() => player.signInfos.signCount == day, 10));
         }
         while (player.signInfos.signCount < 7);
-        Assert.True(Play.Until(() => Text("UICommonPromptView/txt_diacount") == "+" + SignConfig.Get(7).rewardCount, 5));
+        Assert.True(Play.Until(() => Play.Text("UICommonPromptView/txt_diacount") == "+" + SignConfig.Get(7).rewardCount, 5));
         Assert.True(Child<Image>(GameHost.Find("UISignView/trs_sign").transform.GetChild(7), "img_baoxiang").gameObject.activeSelf);
 
         Play.Do("press UISignView/btn_sign");
-        Assert.True(Play.Until(() => Floating(155), 5));
+        Assert.True(Play.Until(() => Play.Floated(155), 5));
 
         NextDay();
         Assert.Equal(0, player.signInfos.signCount);
         Play.Do("press UISignView/btn_sign");
         Assert.True(Play.Until(() => player.signInfos.signCount == 1, 10));
-        ClosePrompt();
+        Play.CloseReward();
         Play.Do("press UISignView/btn_close");
     }
 
@@ -110,21 +110,21 @@ public class DailyJobsTests
         ClaimJob(player);
 
         GoWork(player);
-        Assert.True(Play.Until(() => Text("UIWorkView/txt_restime").StartsWith("00:00:5"), 3));
+        Assert.True(Play.Until(() => Play.Text("UIWorkView/txt_restime").StartsWith("00:00:5"), 3));
         Play.Do("press UIWorkView/btn_gowork");
-        Assert.True(Play.Until(() => Floating(77), 5));
+        Assert.True(Play.Until(() => Play.Floated(77), 5));
 
         Play.Host.Server.ClockOffset += TimeSpan.FromMinutes(WorkConfig.Get(1).workMinute);
-        Assert.True(Play.Until(() => player.WorkInfos[0].isComplete && Text("UIWorkView/txt_restime") == "00:00:00", 90));
+        Assert.True(Play.Until(() => player.WorkInfos[0].isComplete && Play.Text("UIWorkView/txt_restime") == "00:00:00", 90));
         Play.Do("press UIWorkView/btn_gowork");
-        Assert.True(Play.Until(() => Floating(131), 5));
+        Assert.True(Play.Until(() => Play.Floated(131), 5));
 
         BigInteger reward = WorkConfig.Get(1).rewardCount * player.MinerCost.GetSecondIncome() * 60;
         BigInteger gold = player.Gold;
         Play.Do("press UIWorkView/btn_receive");
         Assert.True(Play.Until(() => player.WorkInfos.Count == 0 && player.Gold >= gold + reward, 10));
         Assert.True(Play.Shown(ViewDef.UICommonPromptView));
-        ClosePrompt();
+        Play.CloseReward();
         Play.Do("press UIWorkView/btn_close");
     }
 
@@ -150,8 +150,8 @@ public class DailyJobsTests
         player.GetProgress(() => read = true);
         Assert.True(Play.Until(() => read, 10));
         Play.Do("press UIWorkView/btn_gowork");
-        Assert.True(Play.Until(() => Floating(149), 5));
-        ClosePrompt();
+        Assert.True(Play.Until(() => Play.Floated(149), 5));
+        Play.CloseReward();
         Play.Do("press UIWorkView/btn_close");
     }
 
@@ -162,7 +162,7 @@ public class DailyJobsTests
         // Twice, opening the wheel again for the second spin.
         for (int spin = 0; spin < 2; spin++)
         {
-            ClosePrompt();
+            Play.CloseReward();
             Play.Do("press btn_choujiang");
             Transform pointer = GameHost.Find("UITurntableView/img_pointer").transform;
             BigInteger gold = player.Gold;
@@ -180,15 +180,15 @@ public class DailyJobsTests
             if (config.rewardType == 1)
             {
                 BigInteger reward = config.rewardCount * player.MinerCost.GetSecondIncome() * 60;
-                Assert.Equal(StrUtils.GetStr(2) + " +" + StrUtils.BigFormat(reward), Text("UICommonPromptView/txt_goldmore"));
+                Assert.Equal(StrUtils.GetStr(2) + " +" + StrUtils.BigFormat(reward), Play.Text("UICommonPromptView/txt_goldmore"));
                 Assert.True(player.Gold >= gold + reward);
             }
             else
             {
-                Assert.Equal("+" + config.rewardCount, Text("UICommonPromptView/txt_diacount"));
+                Assert.Equal("+" + config.rewardCount, Play.Text("UICommonPromptView/txt_diacount"));
                 Assert.Equal(diamonds + config.rewardCount, player.Diamond);
             }
-            ClosePrompt();
+            Play.CloseReward();
             Play.Do("press UITurntableView/btn_close");
             Assert.False(Play.Shown(ViewDef.UITurntableView));
         }
@@ -204,7 +204,7 @@ public class DailyJobsTests
         {
             string button = adRule[spins] == 0 ? "btn_start" : "btn_ad";
             Assert.True(Play.Until(() => GameHost.Find("UITurntableView/" + button) != null, 5));
-            Assert.Equal(StrUtils.GetStr(137) + ":" + (10 - spins), Text("UITurntableView/txt_shengyu"));
+            Assert.Equal(StrUtils.GetStr(137) + ":" + (10 - spins), Play.Text("UITurntableView/txt_shengyu"));
             Play.Do("press UITurntableView/" + button);
             int done = spins + 1;
             Assert.True(Play.Until(() => player.gameProgress.lottery == done, 10));
@@ -214,11 +214,11 @@ public class DailyJobsTests
         Assert.True(Play.Until(() => GameHost.Find("UITurntableView/btn_nocount") != null, 5));
         Assert.Null(GameHost.Find("UITurntableView/btn_start"));
         Assert.Null(GameHost.Find("UITurntableView/btn_ad"));
-        Assert.Equal(StrUtils.GetStr(137) + ":0", Text("UITurntableView/txt_shengyu"));
+        Assert.Equal(StrUtils.GetStr(137) + ":0", Play.Text("UITurntableView/txt_shengyu"));
         // The ad spins count as watched videos.
         int video = TaskConfig.config.datas.First(t => t.label == "video").id;
         Assert.Equal(adRule.Count(a => a == 1), player.TaskInfos.First(t => t.taskId == video).progress);
-        ClosePrompt();
+        Play.CloseReward();
         Play.Do("press UITurntableView/btn_close");
     }
 
@@ -251,7 +251,7 @@ public class DailyJobsTests
             Assert.True(Play.Until(() => player.gameProgress.lottery == done, 10));
             Play.Host.Run(5.5f);
         }
-        ClosePrompt();
+        Play.CloseReward();
         Play.Do("press UITurntableView/btn_close");
 
         Play.Do("press btn_renwu");
@@ -259,9 +259,9 @@ public class DailyJobsTests
         int diamonds = player.Diamond;
         Child<Button>(TaskRow(lottery), "btn_receive").onClick.Invoke();
         Assert.True(Play.Until(() => player.Diamond == diamonds + lottery.rewardCount, 10));
-        Assert.True(Play.Until(() => Text("UICommonPromptView/txt_diacount") == "+" + lottery.rewardCount, 5));
+        Assert.True(Play.Until(() => Play.Text("UICommonPromptView/txt_diacount") == "+" + lottery.rewardCount, 5));
         Assert.True(Play.Until(() => Child<Button>(TaskRow(lottery), "btn_alreceive").gameObject.activeSelf, 1));
-        ClosePrompt();
+        Play.CloseReward();
 
         Play.Do("press UITaskView/btn_gametask");
         Assert.Null(GameHost.Find("UITaskView/scr_daytasklist"));
@@ -304,16 +304,6 @@ public class DailyJobsTests
         }
     }
 
-    /// <summary>Closes the reward popup with its close button, once the button shows.</summary>
-    private static void ClosePrompt()
-    {
-        if (Play.Shown(ViewDef.UICommonPromptView))
-        {
-            Assert.True(Play.Until(() => GameHost.Find("UICommonPromptView/btn_close") != null, 5));
-            Play.Do("press UICommonPromptView/btn_close");
-        }
-    }
-
     private static Transform TaskRow(TaskConfig task)
     {
         return GameHost.Find("UITaskView/trs_daytaskcontent").GetComponentsInChildren<Text>()
@@ -323,16 +313,5 @@ public class DailyJobsTests
     private static T Child<T>(Transform parent, string name) where T : Component
     {
         return parent.gameObject.GetComponentsInChildren<T>(true).First(c => c.name == name);
-    }
-
-    private static string Text(string path)
-    {
-        GameObject go = GameHost.Find(path);
-        return go == null ? null : go.GetComponent<Text>().text;
-    }
-
-    private static bool Floating(int id)
-    {
-        return GameHost.Show("txt_fly").Contains(StrUtils.GetStr(id));
     }
 }

@@ -26,7 +26,7 @@ public class MainScreenJobsTests
         Play.Host.Run(3);
 
         Assert.True(player.Gold >= gold + 2 * income);
-        Assert.True(Play.Until(() => Text("UIMainView/txt_shouru") == StrUtils.BigFormat(player.Gold), 2));
+        Assert.True(Play.Until(() => Play.Text("UIMainView/txt_shouru") == StrUtils.BigFormat(player.Gold), 2));
 
         player.AddGold(new BigInteger(5000));
         Assert.True(Play.Until(() => BigInteger.Abs(ServerGold(player) - player.Gold) <= 3 * income, 11));
@@ -57,7 +57,7 @@ public class MainScreenJobsTests
         FreeSlot(player);
         Affordable(player);
         int index = player.GetRemainingIndex();
-        string level = Text("btn_kuaisubuy/txt_lv");
+        string level = Play.Text("btn_kuaisubuy/txt_lv");
         BigInteger gold = player.Gold;
 
         Play.Do("press btn_kuaisubuy");
@@ -65,7 +65,7 @@ public class MainScreenJobsTests
         Assert.Equal(level, "LV:" + player.roleList[index]);
         Assert.Contains(player.entitys, e => e.index == index);
         Assert.True(player.Gold < gold);
-        Assert.True(Play.Until(() => Text("txt_minercount") == player.entitys.Count + "/9", 2));
+        Assert.True(Play.Until(() => Play.Text("txt_minercount") == player.entitys.Count + "/9", 2));
     }
 
     [Fact]
@@ -81,14 +81,14 @@ public class MainScreenJobsTests
 
         Play.Do("press btn_kuaisubuy");
 
-        Assert.True(Floated(129));
+        Assert.True(Play.Until(() => Play.Floated(129), 1));
         Assert.Equal(miners, player.entitys.Count);
 
         player.AddGold(-player.Gold);
         Play.Host.Frame();
         Play.Do("press btn_kuaisubuy");
 
-        Assert.True(Floated(24));
+        Assert.True(Play.Until(() => Play.Floated(24), 1));
         Assert.NotNull(GameHost.Find("UIMainView/btn_adgold"));
         Assert.Null(GameHost.Find("UIMainView/btn_kuaisubuy"));
     }
@@ -143,7 +143,7 @@ public class MainScreenJobsTests
         Assert.Contains(player.entitys, e => e.index == toIndex && e.id == 2);
         Play.Host.Frame();
         Assert.True(from == null && to == null);
-        CloseReward();
+        Play.CloseReward();
     }
 
     [Fact]
@@ -172,12 +172,12 @@ public class MainScreenJobsTests
 
         SkinOffer(() => Drag(from, to.gameObject));
 
-        Assert.Equal("LV 2", Text("UISkinLevel/txt_fromlevel"));
-        Assert.Equal("LV 3", Text("UISkinLevel/txt_tolevel"));
+        Assert.Equal("LV 2", Play.Text("UISkinLevel/txt_fromlevel"));
+        Assert.Equal("LV 3", Play.Text("UISkinLevel/txt_tolevel"));
         Play.Do("press UISkinLevel/btn_skin");
         Assert.False(Play.Shown(ViewDef.UISkinLevel));
         Assert.True(Play.Until(() => player.roleList[toIndex] == 3, 2));
-        CloseReward();
+        Play.CloseReward();
     }
 
     [Fact]
@@ -193,7 +193,7 @@ public class MainScreenJobsTests
 
         Assert.False(Play.Shown(ViewDef.UISkinLevel));
         Assert.Equal(2, player.roleList[toIndex]);
-        CloseReward();
+        Play.CloseReward();
     }
 
     [Fact]
@@ -214,10 +214,10 @@ public class MainScreenJobsTests
 
         Assert.Equal(level + 1, player.MaxLevel);
         Assert.True(Play.Shown(ViewDef.UICommonPromptView));
-        Assert.Equal("+" + reward, Text("UICommonPromptView/txt_diacount"));
+        Assert.Equal("+" + reward, Play.Text("UICommonPromptView/txt_diacount"));
         Assert.True(Play.Until(() => player.Diamond == diamonds + reward, 30));
-        Assert.True(Play.Until(() => Text("txt_curlevel").EndsWith(StrUtils.GetStr(111) + (level + 1)), 2));
-        CloseReward();
+        Assert.True(Play.Until(() => Play.Text("txt_curlevel").EndsWith(StrUtils.GetStr(111) + (level + 1)), 2));
+        Play.CloseReward();
     }
 
     [Fact]
@@ -232,8 +232,8 @@ public class MainScreenJobsTests
         Drag(miner, scene.home.gameObject);
 
         Assert.True(Play.Shown(ViewDef.UIBigPromptView));
-        Assert.Equal(StrUtils.GetStr(144), Text("UIBigPromptView/txt_words"));
-        Assert.Equal("+" + StrUtils.BigFormat(cost.Spend / 2), Text("UIBigPromptView/txt_price"));
+        Assert.Equal(StrUtils.GetStr(144), Play.Text("UIBigPromptView/txt_words"));
+        Assert.Equal("+" + StrUtils.BigFormat(cost.Spend / 2), Play.Text("UIBigPromptView/txt_price"));
         Assert.Equal(1, player.roleList[index]);
         BigInteger gold = player.Gold;
 
@@ -259,7 +259,7 @@ public class MainScreenJobsTests
         Play.Do("press btn_auto");
 
         Assert.True(Play.Until(() => player.IsAuto, 2));
-        Assert.Equal("03:00", Text("btn_auto/txt_auto"));
+        Assert.Equal("03:00", Play.Text("btn_auto/txt_auto"));
         Assert.True(Play.Until(() => player.entitys.GroupBy(e => e.id).All(g => g.Count() == 1), 60));
         Assert.True(Play.Until(() => !player.IsAuto, 180));
         Assert.InRange(Clock.Ins.Now - start, 179000, 182000);
@@ -268,7 +268,7 @@ public class MainScreenJobsTests
         {
             Play.Do("press UISkinLevel/btn_close");
         }
-        CloseReward();
+        Play.CloseReward();
     }
 
     [Fact]
@@ -282,9 +282,9 @@ public class MainScreenJobsTests
         Play.Do("press btn_auto");
 
         Assert.True(player.IsAuto);
-        Assert.Equal("01:00", Text("btn_auto/txt_auto"));
+        Assert.Equal("01:00", Play.Text("btn_auto/txt_auto"));
         Play.Do("press btn_auto");
-        Assert.True(Floated(158));
+        Assert.True(Play.Until(() => Play.Floated(158), 1));
         Assert.True(Play.Until(() => Play.Shown(ViewDef.UIGuideView) && PlayerPrefsManager.GuideStep == 12, 2));
         Assert.True(Play.Until(() => !player.IsAuto, 60));
         Assert.InRange(Clock.Ins.Now - start, 59000, 62000);
@@ -296,7 +296,7 @@ public class MainScreenJobsTests
         {
             Play.Do("press UISkinLevel/btn_close");
         }
-        CloseReward();
+        Play.CloseReward();
     }
 
     /// <summary>Logged in, with no auto-merge running from an earlier play.</summary>
@@ -360,27 +360,6 @@ public class MainScreenJobsTests
             config.rewardRate = rate;
         }
         Assert.True(Play.Shown(ViewDef.UISkinLevel));
-    }
-
-    private static bool Floated(int id)
-    {
-        return Play.Until(() => GameHost.Show("UIFlywordsView").Contains(StrUtils.GetStr(id)), 1);
-    }
-
-    /// <summary>Closes the reward popup once its close button shows (after 3 s).</summary>
-    private static void CloseReward()
-    {
-        while (Play.Shown(ViewDef.UICommonPromptView))
-        {
-            Assert.True(Play.Until(() => GameHost.Find("UICommonPromptView/btn_close") != null, 5));
-            Play.Do("press UICommonPromptView/btn_close");
-            Play.Host.Frame();
-        }
-    }
-
-    private static string Text(string path)
-    {
-        return GameHost.Find(path).GetComponent<Text>().text;
     }
 
     private static BigInteger ServerGold(Player player)

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// One game a test process, started as the host starts it (game server stand-in, Main on a GameObject),
@@ -44,6 +46,30 @@ public static class Play
     public static bool Shown(ViewDef view)
     {
         return ViewManager.Ins.isShow(view);
+    }
+
+    /// <summary>The text shown at an active path, "" when nothing is active there.</summary>
+    public static string Text(string path)
+    {
+        GameObject go = GameHost.Find(path);
+        return go == null ? "" : go.GetComponent<Text>().text;
+    }
+
+    /// <summary>Whether the floating words of a StrConfig id are on screen.</summary>
+    public static bool Floated(int id)
+    {
+        return GameHost.Show("txt_fly").Contains(StrUtils.GetStr(id));
+    }
+
+    /// <summary>Closes the reward popup with its close button, once the button shows (after 3 s).</summary>
+    public static void CloseReward()
+    {
+        while (Shown(ViewDef.UICommonPromptView))
+        {
+            Assert.True(Until(() => GameHost.Find("UICommonPromptView/btn_close") != null, 5));
+            Do("press UICommonPromptView/btn_close");
+            Host.Frame();
+        }
     }
 
     /// <summary>Whether the first login's press without the consent tick was refused with floating words 136.</summary>

@@ -19,15 +19,15 @@ public class ProfileJobsTests
         int diamonds = p.Diamond;
 
         OpenProfile();
-        Assert.Equal(p.Name, TextAt("UIPlayerView/txt_name"));
-        Assert.Equal("邀请码:" + p.inviteCode, TextAt("UIPlayerView/txt_code"));
+        Assert.Equal(p.Name, Play.Text("UIPlayerView/txt_name"));
+        Assert.Equal("邀请码:" + p.inviteCode, Play.Text("UIPlayerView/txt_code"));
         SubmitCode(friendCode);
         Assert.True(Served(() => Play.Shown(ViewDef.UICommonPromptView)));
 
-        Assert.Equal("+1.00K", TextAt("UICommonPromptView/txt_diacount"));
+        Assert.Equal("+1.00K", Play.Text("UICommonPromptView/txt_diacount"));
         Assert.Equal(diamonds + 1000, p.Diamond);
         Play.Host.Run(0.2f);
-        Assert.Equal((diamonds + 1000).ToString(), TextAt("UIPlayerView/txt_myzuanshishuliang"));
+        Assert.Equal((diamonds + 1000).ToString(), Play.Text("UIPlayerView/txt_myzuanshishuliang"));
         ViewManager.Ins.close(ViewDef.UICommonPromptView);
         Play.Do("press UIPlayerView/btn_return");
     }
@@ -41,14 +41,14 @@ public class ProfileJobsTests
 
         SubmitCode("NOSUCHCODE");
         Assert.True(Served(() => Play.Shown(ViewDef.UIBigPromptView)));
-        Assert.Equal("邀请码无效", TextAt("UIBigPromptView/txt_words"));
+        Assert.Equal("邀请码无效", Play.Text("UIBigPromptView/txt_words"));
         Play.Do("press UIBigPromptView/btn_confirm");
 
         // The own code as the copy button gives it, pasted into the field: refused before any request.
         Play.Do("press UIPlayerView/btn_copy");
         SubmitCode(Engine.Clipboard);
         Assert.True(Play.Shown(ViewDef.UIBigPromptView));
-        Assert.Equal("不能填写自己的邀请码", TextAt("UIBigPromptView/txt_words"));
+        Assert.Equal("不能填写自己的邀请码", Play.Text("UIBigPromptView/txt_words"));
         Play.Do("press UIBigPromptView/btn_confirm");
 
         Play.Host.Run(0.5f);
@@ -82,7 +82,7 @@ public class ProfileJobsTests
 
         Pick(5); // 20元 for 200000 diamonds
         Play.Do("press btn_exchange");
-        Assert.Equal("钻石不足", TextAt("UIBigPromptView/txt_words"));
+        Assert.Equal("钻石不足", Play.Text("UIBigPromptView/txt_words"));
         Play.Do("press UIBigPromptView/btn_confirm");
         Play.Host.Run(0.5f);
         Assert.Equal(records, p.recordInfos.records.Count);
@@ -91,7 +91,7 @@ public class ProfileJobsTests
 
         Exchanged(p, 1);
         Play.Do("press btn_exchange");
-        Assert.Equal("已有一笔提现正在审核中，请耐心等待", TextAt("UIBigPromptView/txt_words"));
+        Assert.Equal("已有一笔提现正在审核中，请耐心等待", Play.Text("UIBigPromptView/txt_words"));
         Play.Do("press UIBigPromptView/btn_confirm");
         Play.Do("press UIExchangeView/btn_close");
         Play.Do("press UIPlayerView/btn_return");
@@ -108,13 +108,13 @@ public class ProfileJobsTests
 
         Play.Do("press btn_exrecord");
         Assert.True(Play.Shown(ViewDef.UIRecordView));
-        Assert.Equal("0.5元", TextAt("scr_recording/trs_recodingitem(Clone)/txt_rmb"));
-        Assert.Equal("审核中", TextAt("scr_recording/trs_recodingitem(Clone)/txt_faildres"));
+        Assert.Equal("0.5元", Play.Text("scr_recording/trs_recodingitem(Clone)/txt_rmb"));
+        Assert.Equal("审核中", Play.Text("scr_recording/trs_recodingitem(Clone)/txt_faildres"));
         Assert.Null(GameHost.Find("scr_recorded"));
 
         Play.Do("press btn_recorded");
-        Assert.Equal("已到账", TextAt("scr_recorded/trs_recodeditem(Clone)/txt_faildres"));
-        Assert.Contains("处理时间:", TextAt("scr_recorded/trs_recodeditem(Clone)/txt_time"));
+        Assert.Equal("已到账", Play.Text("scr_recorded/trs_recodeditem(Clone)/txt_faildres"));
+        Assert.Contains("处理时间:", Play.Text("scr_recorded/trs_recodeditem(Clone)/txt_time"));
         Assert.Null(GameHost.Find("UIRecordView/txt_norecord"));
         Assert.Null(GameHost.Find("scr_recording"));
 
@@ -136,14 +136,14 @@ public class ProfileJobsTests
 
         OpenProfile();
         Assert.True(Served(() => Play.Shown(ViewDef.UICommonPromptView)));
-        Assert.Equal("你成功邀请了1位好友，获得钻石奖励", TextAt("UICommonPromptView/txt_invite"));
+        Assert.Equal("你成功邀请了1位好友，获得钻石奖励", Play.Text("UICommonPromptView/txt_invite"));
         ViewManager.Ins.close(ViewDef.UICommonPromptView);
 
         Play.Do("press btn_yaoqing");
-        Assert.Equal(p.inviteCode, TextAt("UIInviteView/txt_invitecode"));
+        Assert.Equal(p.inviteCode, Play.Text("UIInviteView/txt_invitecode"));
         Assert.True(p.notify.inviteTotal >= 1);
-        Assert.Equal(p.notify.inviteTotal.ToString(), TextAt("UIInviteView/txt_personcount"));
-        Assert.Equal((p.notify.inviteTotal * 100).ToString(), TextAt("UIInviteView/txt_rewardcount"));
+        Assert.Equal(p.notify.inviteTotal.ToString(), Play.Text("UIInviteView/txt_personcount"));
+        Assert.Equal((p.notify.inviteTotal * 100).ToString(), Play.Text("UIInviteView/txt_rewardcount"));
         Play.Do("press btn_wxshare");
         Assert.Equal(p.inviteCode, ShareSdk.ShareClient.Shared.Last());
         Play.Do("press UIInviteView/btn_copy");
@@ -161,10 +161,10 @@ public class ProfileJobsTests
         int uid = p.Uid;
         OpenProfile();
         Play.Do("press btn_set");
-        Assert.Equal(p.Name, TextAt("UIPlayersetView/txt_name"));
-        Assert.Equal("最高等级:LV" + p.MaxLevel, TextAt("UIPlayersetView/txt_lv"));
-        Assert.Equal("V 1.0", TextAt("UIPlayersetView/txt_banbencode"));
-        Assert.Equal("support@game.example", TextAt("UIPlayersetView/txt_youxiangcode"));
+        Assert.Equal(p.Name, Play.Text("UIPlayersetView/txt_name"));
+        Assert.Equal("最高等级:LV" + p.MaxLevel, Play.Text("UIPlayersetView/txt_lv"));
+        Assert.Equal("V 1.0", Play.Text("UIPlayersetView/txt_banbencode"));
+        Assert.Equal("support@game.example", Play.Text("UIPlayersetView/txt_youxiangcode"));
 
         Play.Do("press btn_zhuxiao");
         Assert.True(Served(() => Play.Host.Server.LoggedOff(uid)));
@@ -206,9 +206,9 @@ public class ProfileJobsTests
     {
         Play.LoggedIn();
         Play.Do("press btn_wenhao");
-        Assert.Equal("玩法说明", TextAt("UIPlaywayView/txt_title"));
-        Assert.Equal(StrUtils.GetStr(4001), TextAt("UIPlaywayView/txt_hecheng"));
-        Assert.Equal(StrUtils.GetStr(4008), TextAt("UIPlaywayView/txt_invite2"));
+        Assert.Equal("玩法说明", Play.Text("UIPlaywayView/txt_title"));
+        Assert.Equal(StrUtils.GetStr(4001), Play.Text("UIPlaywayView/txt_hecheng"));
+        Assert.Equal(StrUtils.GetStr(4008), Play.Text("UIPlaywayView/txt_invite2"));
         Play.Do("press UIPlaywayView/btn_close");
         Assert.False(Play.Shown(ViewDef.UIPlaywayView));
     }
@@ -249,7 +249,7 @@ public class ProfileJobsTests
         Pick(option);
         Play.Do("press btn_exchange");
         Assert.True(Served(() => Play.Shown(ViewDef.UIBigPromptView)));
-        Assert.Equal("提现申请已提交，请等待审核", TextAt("UIBigPromptView/txt_words"));
+        Assert.Equal("提现申请已提交，请等待审核", Play.Text("UIBigPromptView/txt_words"));
         Assert.Equal(diamonds - cost, p.Diamond);
         Play.Do("press UIBigPromptView/btn_confirm");
         return p.recordInfos.records.Count(r => r.status == 1);
@@ -275,12 +275,6 @@ public class ProfileJobsTests
             .Where(go => go.activeSelf).ToList();
         items[option].GetComponent<Button>().onClick.Invoke();
         Play.Host.Run(0.1f);
-    }
-
-    private static string TextAt(string path)
-    {
-        GameObject go = GameHost.Find(path);
-        return go == null ? null : go.GetComponent<Text>().text;
     }
 
     /// <summary>Another player signs in on the server (their own phone); returns their profile.</summary>

@@ -22,14 +22,14 @@ public class WorldJobsTests
 
         StartBoost(player);
         Assert.InRange(Now() - PlayerPrefsManager.DepartureTime, 0, 2);
-        Assert.StartsWith("03:", TextAt("btn_jiasu/txt_jiasudaojijshi"));
+        Assert.StartsWith("03:", Play.Text("btn_jiasu/txt_jiasudaojijshi"));
         Assert.All(player.entitys, e => Assert.Equal(20, e.speed));
 
         // The boost began 150 s ago: the restart gives back the 50 s left.
         PlayerPrefsManager.DepartureTime = Now() - 150;
         Restart(() => Play.Do("key Space"));
-        Assert.True(Play.Until(() => TextAt("btn_jiasu/txt_jiasudaojijshi").StartsWith("00:"), 2));
-        Assert.Matches("^00:(50|49)$", TextAt("btn_jiasu/txt_jiasudaojijshi"));
+        Assert.True(Play.Until(() => Play.Text("btn_jiasu/txt_jiasudaojijshi").StartsWith("00:"), 2));
+        Assert.Matches("^00:(50|49)$", Play.Text("btn_jiasu/txt_jiasudaojijshi"));
         Assert.True(player.isAddSpeed);
         Assert.All(player.entitys, e => Assert.Equal(20, e.speed));
         EndBoost(player);
@@ -102,7 +102,7 @@ public class WorldJobsTests
         Player player = Play.LoggedIn();
         OfferAdGold(player, true);
         Assert.True(Play.Shown(ViewDef.UICommonPromptView));
-        Assert.Equal(StrUtils.GetStr(28), TextAt("UICommonPromptView/txt_goldmore"));
+        Assert.Equal(StrUtils.GetStr(28), Play.Text("UICommonPromptView/txt_goldmore"));
 
         BigInteger price = player.MinerCost.GetCost(Math.Max(player.MaxLevel - 4, 1)).Spend;
         int fails = player.gameProgress.quick_buy_fail;
@@ -130,7 +130,7 @@ public class WorldJobsTests
             Assert.True(Play.Until(() => player.gameProgress.quick_buy_fail == fails + 1, 30));
         }
         OfferAdGold(player, false);
-        Assert.True(Play.Until(() => Floated(150), 1));
+        Assert.True(Play.Until(() => Play.Floated(150), 1));
         Assert.False(Play.Shown(ViewDef.UICommonPromptView));
     }
 
@@ -143,7 +143,7 @@ public class WorldJobsTests
         if (player.MaxLevel < 20)
         {
             GoMap("trs_mapitem2");
-            Assert.True(Play.Until(() => Floated(153), 1));
+            Assert.True(Play.Until(() => Play.Floated(153), 1));
             Assert.Equal("scene1(Clone)", scene.home.parent.name);
             Play.Do("press UIMapView/btn_close");
             top = FreeSlot(player);
@@ -182,7 +182,7 @@ public class WorldJobsTests
             Assert.True(Play.Until(() => Play.Shown(ViewDef.UIBigPromptView), 1));
         }
         BigInteger offer = player.MinerCost.GetSecondIncome() * player.OffLineSeconds;
-        Assert.EndsWith("+" + StrUtils.BigFormat(offer), TextAt("UIBigPromptView/txt_words"));
+        Assert.EndsWith("+" + StrUtils.BigFormat(offer), Play.Text("UIBigPromptView/txt_words"));
         Assert.Null(GameHost.Find("UIBigPromptView/btn_cancel"));
 
         BigInteger gold = player.Gold;
@@ -245,7 +245,7 @@ public class WorldJobsTests
         Assert.Equal(Enumerable.Range(seen[0], 14 - seen[0]), seen);
         Assert.Equal(14, PlayerPrefsManager.GuideStep);
         Assert.Equal(PlayerState.idle, player.CurrentState);
-        Assert.Equal(StrUtils.GetStr(GuideConfig.Get(14).strId), TextAt("UIGuideView/txt_words"));
+        Assert.Equal(StrUtils.GetStr(GuideConfig.Get(14).strId), Play.Text("UIGuideView/txt_words"));
 
         Play.Do("press UIGuideView/btn_close");
         ViewManager.Ins.close(ViewDef.UIExchangeView);
@@ -280,7 +280,7 @@ public class WorldJobsTests
             StartBoost(player);
         }
         Play.Do("press btn_jiasu"); // already boosted
-        Assert.True(Play.Until(() => Floated(132), 1));
+        Assert.True(Play.Until(() => Play.Floated(132), 1));
         GameObject word = GameHost.Find("txt_fly(Clone)");
         float y = word.transform.localPosition.y;
         Play.Host.Run(0.5f);
@@ -295,7 +295,7 @@ public class WorldJobsTests
         Player player = Play.LoggedIn();
         OfferAdGold(player, true);
         Assert.True(Play.Shown(ViewDef.UICommonPromptView));
-        Assert.Equal("3", TextAt("UICommonPromptView/txt_timedown"));
+        Assert.Equal("3", Play.Text("UICommonPromptView/txt_timedown"));
         Assert.Null(GameHost.Find("UICommonPromptView/btn_close"));
         Play.Host.Run(2.5f);
         Assert.Null(GameHost.Find("UICommonPromptView/btn_close"));
@@ -343,17 +343,6 @@ public class WorldJobsTests
     private static long Now()
     {
         return (DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L;
-    }
-
-    private static string TextAt(string path)
-    {
-        GameObject go = GameHost.Find(path);
-        return go == null ? "" : go.GetComponent<Text>().text;
-    }
-
-    private static bool Floated(int id)
-    {
-        return GameHost.Show("txt_fly(Clone)").Contains(StrUtils.GetStr(id));
     }
 
     /// <summary>Runs a restart and waits until the new game scene has loaded its map.</summary>
