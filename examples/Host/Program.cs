@@ -57,7 +57,8 @@ public static class Program
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("[host] " + e.Message);
+                    // Logged as Unity logs an exception from a button handler: type and message, then the stack.
+                    Debug.LogException(e);
                 }
             }
             else if (input.IsCompleted)

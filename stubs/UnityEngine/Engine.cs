@@ -329,7 +329,8 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested) { co.Stack.Push(nested); continue; }
+                // A custom yield instruction is first asked on a later frame, as in Unity.
+                if (y is IEnumerator nested) { co.Stack.Push(nested); if (!(y is CustomYieldInstruction)) continue; }
                 co.Wait = y;
                 co.YieldFrame = s_Frame;
                 if (y is WaitForSeconds w) co.WaitUntil = Time.time + w.m_Seconds;

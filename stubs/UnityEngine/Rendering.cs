@@ -92,6 +92,8 @@ namespace UnityEngine
         }
         public int GetInteger(string name) => m_Ints.TryGetValue(name, out int v) ? v : 0;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = m_StateTime };
+        // Unity restarts the state when the animator is enabled again.
+        void OnEnable() => m_StateTime = 0;
         void Update() => m_StateTime += Time.deltaTime * speed;
         internal override void OnCloned() => m_Ints = new Dictionary<string, int>(m_Ints);
     }

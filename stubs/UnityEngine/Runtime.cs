@@ -23,14 +23,32 @@ namespace UnityEngine
         Return = 13,
         Escape = 27,
         Space = 32,
+        A = 97,
+        D = 100,
+        S = 115,
+        W = 119,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
     }
 
     public static partial class Input
     {
         public static Vector3 mousePosition => Engine.MousePosition;
         public static bool GetKeyDown(KeyCode key) { lock (Engine.Sync) return Engine.s_KeysDown.Contains(key); }
-        // No stick or axis keys on this machine: every axis rests at 0.
-        public static float GetAxis(string axisName) => 0;
+        // Unity's default axes from the arrow and WASD keys down this frame: -1, 0 or 1.
+        public static float GetAxis(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Horizontal": return Axis(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D);
+                case "Vertical": return Axis(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W);
+                default: return 0;
+            }
+        }
+        static float Axis(KeyCode neg, KeyCode negAlt, KeyCode pos, KeyCode posAlt) =>
+            (GetKeyDown(pos) || GetKeyDown(posAlt) ? 1 : 0) - (GetKeyDown(neg) || GetKeyDown(negAlt) ? 1 : 0);
     }
 
     public enum LogType

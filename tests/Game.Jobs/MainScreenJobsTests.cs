@@ -41,6 +41,16 @@ public class MainScreenJobsTests
 
         Assert.True(Play.Until(() => miner.currentState == State3D.attack, 30));
         Assert.True(Vector3.Distance(miner.transform.position, scene.points[miner.index].position) <= 7);
+        // The spark shows on each swing, not only the first.
+        int sparks = 0;
+        bool shown = false;
+        Play.Until(() =>
+        {
+            sparks += miner.huoxing.gameObject.activeSelf && !shown ? 1 : 0;
+            shown = miner.huoxing.gameObject.activeSelf;
+            return sparks == 2 || miner.currentState != State3D.attack;
+        }, 5);
+        Assert.Equal(2, sparks);
         Assert.True(Play.Until(() => miner.currentState == State3D.back, 25));
         Assert.True(miner.beilouG.gameObject.activeSelf);
         // The host's physics raises the home trigger when the miner gets there.

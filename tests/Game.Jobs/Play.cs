@@ -22,11 +22,25 @@ public static class Play
                 string root = Path.GetFullPath(Path.Combine(Here(), "..", ".."));
                 string data = Path.Combine(Path.GetTempPath(), "game-jobs-" + Guid.NewGuid().ToString("N"));
                 host = new GameHost(data, Path.Combine(root, "Resources")) { FrameSleepMs = 3 };
+                Application.logMessageReceived += (condition, stackTrace, type) =>
+                {
+                    lock (StartLog)
+                    {
+                        if (!loggedIn)
+                        {
+                            StartLog.Add(type + ": " + condition);
+                        }
+                    }
+                };
                 host.Start();
             }
             return host;
         }
     }
+
+    /// <summary>What the game logged from its start until the player is in the game.</summary>
+    public static readonly System.Collections.Generic.List<string> StartLog = new System.Collections.Generic.List<string>();
+    private static bool loggedIn;
 
     private static string Here([CallerFilePath] string file = "")
     {
@@ -98,6 +112,7 @@ public static class Play
                 Until(() => player.isStart, 600);
             }
         }
+        loggedIn = true;
         return player;
     }
 }

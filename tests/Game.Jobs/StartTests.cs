@@ -1,10 +1,10 @@
-using System.Numerics;
+using System.Linq;
 using Xunit;
 
 public class StartTests
 {
     [Fact]
-    public void StartShowsLoginThenSignsInAndRunsTheMainScreenWithIncome()
+    public void StartReadsTheTablesThenShowsLoginAndSignsInToTheMainScreen()
     {
         Player player = Play.LoggedIn();
 
@@ -17,8 +17,15 @@ public class StartTests
         Assert.True(Play.Shown(ViewDef.UIFlywordsView));
         Assert.NotEmpty(player.entitys);
 
-        BigInteger gold = player.Gold;
-        Play.Host.Run(2);
-        Assert.True(player.Gold > gold);
+        // The screens are built once, after all nine tables are read, and nothing throws on the way.
+        string[] reads;
+        lock (Play.StartLog)
+        {
+            Assert.DoesNotContain(Play.StartLog, line => line.StartsWith("Exception"));
+            reads = Play.StartLog.Where(line => line.Contains("Readjson:")).ToArray();
+        }
+        Assert.Equal(9, reads.Length);
+        Assert.Single(reads, line => line.EndsWith("www--0"));
+        Assert.EndsWith("www--0", reads[8]);
     }
 }

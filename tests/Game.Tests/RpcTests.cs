@@ -66,16 +66,6 @@ public class RpcTests : IDisposable
     }
 
     [Fact]
-    public void StartClientConnectLogsInThenAsksForCoins()
-    {
-        ConnectStartClient();
-
-        Assert.True(WaitFor(() => server.Broadcasts.Length == 1));
-        Assert.Equal(1, server.Logins);
-        Assert.Equal(new[] { (int)Cmd.updateCoin }, Cmds());
-    }
-
-    [Fact]
     public void StartClientJumpAndDownAreBroadcast()
     {
         ConnectStartClient();
@@ -84,17 +74,20 @@ public class RpcTests : IDisposable
         client.down();
 
         Assert.True(WaitFor(() => server.Broadcasts.Length == 3));
+        // Connect logs in, then asks for coins.
+        Assert.Equal(1, server.Logins);
         Assert.Equal(new[] { (int)Cmd.updateCoin, (int)Cmd.jump, (int)Cmd.down }, Cmds());
     }
 
     [Fact]
-    public void StartClientFixedUpdateBroadcastsMoveWhileConnected()
+    public void StartClientFixedUpdateBroadcastsTheArrowKeysMoveWhileConnected()
     {
         ConnectStartClient();
 
+        Engine.PressKey(KeyCode.RightArrow);
         Engine.Frame(0.02f);
 
-        Assert.True(WaitFor(() => Cmds().Contains((int)Cmd.init)));
+        Assert.True(WaitFor(() => server.Broadcasts.Any(p => p.Cmd == (int)Cmd.init && p.H == 1 && p.V == 0)));
     }
 
     [Fact]
