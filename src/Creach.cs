@@ -5,6 +5,10 @@ using Newtonsoft.Json;
 
 public class Creach : MonoBehaviour
 {
+    private void Awake()
+    {
+        Application.logMessageReceived += MyLogCallback;
+    }
 
     /// <summary>
     /// unity 日志回调
@@ -22,6 +26,7 @@ public class Creach : MonoBehaviour
                 {
                     case LogType.Error:
                         string errorStr = "Error log:" + ",condition=" + condition + ",stackTrace=" + stackTrace;
+                        SendLog(errorStr);
                         break;
                     case LogType.Assert:
                         break;
@@ -31,6 +36,7 @@ public class Creach : MonoBehaviour
                         break;
                     case LogType.Exception:
                         string executionStr = "Exception log:" + ",condition=" + condition + ",stackTrace=" + stackTrace;
+                        SendLog(executionStr);
                         break;
                     default:
                         break;

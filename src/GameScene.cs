@@ -89,7 +89,9 @@ public class GameScene : Scenebase
             SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.Auto, remainTime);
         }
 
+        BaseClass<APP>.Ins.isPlaying = true;
         BaseClass<PlayerManager>.Ins.Player.isStart = true; //游戏开始
+        SingletonObject<ConnectManager>.Ins.OnConnection();
     }
 
     public void LoadScene(int id)

@@ -69,6 +69,14 @@ public static class PlayerPrefsManager
 
     public static string Device
     {
-        get { return PlayerPrefs.GetString("Device", ""); }
+        get
+        {
+            // 设备id只取一次
+            if (PlayerPrefs.GetString("Device", "") == "")
+            {
+                PlayerPrefs.SetString("Device", APP.GetDevice());
+            }
+            return PlayerPrefs.GetString("Device", "");
+        }
     }
 }

@@ -235,7 +235,7 @@ namespace GameServer
                 randomconfig = TableVersion("randomconfig"),
                 exchange = TableVersion("exchange"),
                 guideConfig = TableVersion("guideconfig"),
-                isLog = "false",
+                isLog = "true",
                 inviteReward = InviteReward.ToString(),
                 supportMail = "support@game.example",
                 clientversion = ClientVersion,

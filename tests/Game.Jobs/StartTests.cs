@@ -28,4 +28,15 @@ public class StartTests
         Assert.Single(reads, line => line.EndsWith("www--0"));
         Assert.EndsWith("www--0", reads[8]);
     }
+
+    [Fact]
+    public void AfterLoginTheGameLogsInToThePkServerAndKeepsTheHeartbeat()
+    {
+        Player player = Play.LoggedIn();
+        PkServer.PkServerApp pk = Play.Host.PkServer;
+        int beats = pk.Heartbeats;
+
+        Assert.True(Play.Until(() => pk.Heartbeats > beats && SingletonObject<ConnectManager>.Ins.isConnected, 300));
+        Assert.Contains(player.Uid, pk.PlayerLogins);
+    }
 }

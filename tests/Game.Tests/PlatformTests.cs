@@ -228,15 +228,34 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void CreachPostsTheCrashToTrackCrash()
+    public void CreachReportsAnErrorLogToTrackCrashWithTheDeviceId()
     {
         StartServer();
-        GameObject go = new GameObject("Creach");
-        go.AddComponent<Creach>();
+        // The server's version data turns logging on.
+        UpdateManager.Ins.verData = null;
+        UpdateManager.Ins.LoadVersion(null);
+        Assert.True(Until(() => UpdateManager.Ins.verData != null));
+        Creach creach = new GameObject("Creach").AddComponent<Creach>();
+        TextWriter console = Console.Out;
+        ConsoleTee tee = new ConsoleTee(console);
+        Console.SetOut(tee);
+        // A fresh data folder: no device id stored yet.
+        string saved = Engine.PersistentDataPath;
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "creach-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            ConfigManager.Ins.GetResName("NoSuchConfig");
 
-        go.SendMessage("SendLog", "NullReferenceException at Hook.Update");
-
-        Assert.True(Until(() => Logged("SendLog:true")));
+            Assert.True(Until(() => tee.Has("/track/crash: {\"aid\":\"" + APP.GetDevice()
+                + "\",\"crash\":\"Error log:,condition=GetResName error： Nonexistent table nameNoSuchConfig")));
+        }
+        finally
+        {
+            Directory.Delete(Engine.PersistentDataPath, true);
+            Engine.PersistentDataPath = saved;
+            Console.SetOut(console);
+            Application.logMessageReceived -= creach.MyLogCallback;
+        }
     }
 
     class PingRequest : Request
