@@ -54,6 +54,7 @@ public class DailyJobsTests
         int day = player.signInfos.signCount + 1;
         int reward = SignConfig.Get(day).rewardCount;
         int diamonds = player.Diamond;
+        Assert.True(Play.Until(() => GameHost.Find("btn_qiandao/img_qiandaored") != null, 1));
 
         Play.Do("press btn_qiandao");
         Play.Do("press UISignView/btn_sign");

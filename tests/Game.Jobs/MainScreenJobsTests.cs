@@ -142,11 +142,7 @@ public class MainScreenJobsTests
         PlayerEntity3D to = Miner(player, 1);
         int fromIndex = from.index, toIndex = to.index;
 
-        Drag(from, to.gameObject);
-        if (Play.Shown(ViewDef.UISkinLevel))
-        {
-            Play.Do("press UISkinLevel/btn_close");
-        }
+        SkinOffer(false, () => Drag(from, to.gameObject));
 
         Assert.Equal(0, player.roleList[fromIndex]);
         Assert.Equal(2, player.roleList[toIndex]);
@@ -180,7 +176,7 @@ public class MainScreenJobsTests
         PlayerEntity3D to = Miner(player, 1);
         int toIndex = to.index;
 
-        SkinOffer(() => Drag(from, to.gameObject));
+        SkinOffer(true, () => Drag(from, to.gameObject));
 
         Assert.Equal("LV 2", Play.Text("UISkinLevel/txt_fromlevel"));
         Assert.Equal("LV 3", Play.Text("UISkinLevel/txt_tolevel"));
@@ -198,7 +194,7 @@ public class MainScreenJobsTests
         PlayerEntity3D to = Miner(player, 1);
         int toIndex = to.index;
 
-        SkinOffer(() => Drag(from, to.gameObject));
+        SkinOffer(true, () => Drag(from, to.gameObject));
         Play.Do("press UISkinLevel/btn_close");
 
         Assert.False(Play.Shown(ViewDef.UISkinLevel));
@@ -355,12 +351,12 @@ public class MainScreenJobsTests
         Play.Do("drag " + GameHost.PathOf(miner.gameObject) + " " + GameHost.PathOf(target));
     }
 
-    /// <summary>Makes the merge offer certain for one play (config 7 is its probability).</summary>
-    private static void SkinOffer(System.Action play)
+    /// <summary>Makes the merge offer certain, or never, for one play (config 7 is its probability).</summary>
+    private static void SkinOffer(bool offered, System.Action play)
     {
         RandomConfig config = RandomConfig.Get(7);
         string rate = config.rewardRate;
-        config.rewardRate = "1";
+        config.rewardRate = offered ? "1" : "0";
         try
         {
             play();
@@ -369,7 +365,7 @@ public class MainScreenJobsTests
         {
             config.rewardRate = rate;
         }
-        Assert.True(Play.Shown(ViewDef.UISkinLevel));
+        Assert.Equal(offered, Play.Shown(ViewDef.UISkinLevel));
     }
 
     private static BigInteger ServerGold(Player player)

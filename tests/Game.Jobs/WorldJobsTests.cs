@@ -10,7 +10,7 @@ using YouYou;
 
 /// <summary>
 /// Jobs of the main screen and the game world: speed boost, chests, ad gold, maps, offline income, the guide,
-/// red dots, floating words, the reward popup, sounds and the Space-key restart, played in the shared game.
+/// floating words, the reward popup, sounds and the Space-key restart, played in the shared game.
 /// </summary>
 public class WorldJobsTests
 {
@@ -172,15 +172,14 @@ public class WorldJobsTests
     {
         Player player = Play.LoggedIn();
         EndAuto(player); // the miners, and so the income, stay as they are
+        // As when the app starts again: no offline time known before the sign-in, and a main view that has
+        // not offered it yet (it offers once per view; earlier restarts in this shared game took that turn).
+        player.OffLineSeconds = 0;
+        MainView().isRecOffline = false;
         Play.Host.Server.ClockOffset += TimeSpan.FromMinutes(10); // away ten minutes
         Restart(() => APP.Ins.Restart());
         Assert.InRange(player.OffLineSeconds, 600, 700);
-        if (!Play.Until(() => Play.Shown(ViewDef.UIBigPromptView), 2))
-        {
-            // The main view offers it once per view; an earlier restart in this shared game took that turn.
-            SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.OffLine, player.OffLineSeconds);
-            Assert.True(Play.Until(() => Play.Shown(ViewDef.UIBigPromptView), 1));
-        }
+        Assert.True(Play.Until(() => Play.Shown(ViewDef.UIBigPromptView), 2));
         BigInteger offer = player.MinerCost.GetSecondIncome() * player.OffLineSeconds;
         Assert.EndsWith("+" + StrUtils.BigFormat(offer), Play.Text("UIBigPromptView/txt_words"));
         Assert.Null(GameHost.Find("UIBigPromptView/btn_cancel"));
@@ -192,21 +191,26 @@ public class WorldJobsTests
     }
 
     [Fact]
-    public void NewPlayerGuideRunsFromWhereItStandsToItsEnd()
+    public void NewPlayerGuideStartsOnTheMainScreenAndRunsToItsEnd()
     {
         Player player = Play.LoggedIn();
-        NewDay(player); // today's sign-in, side job and spins are free for the guide's steps
-        if (PlayerPrefsManager.IsGuide || player.CurrentState != PlayerState.Guide || PlayerPrefsManager.GuideStep == 0)
+        // A new player on a new install: no sign-in stored, the guide not begun, a new account.
+        ShareSdk.UserProfile profile = ShareSdk.ShareClient.Profile;
+        string authorized = PlayerPrefs.GetString(APP.AppName + "AuthorizeInfo");
+        PlayerPrefs.SetString(APP.AppName + "AuthorizeInfo", "{}");
+        APP.Ins.Restart();
+        PlayerPrefsManager.IsGuide = false;
+        PlayerPrefsManager.GuideStep = 0;
+        Assert.True(Play.Shown(ViewDef.UILoginView));
+        ShareSdk.ShareClient.Profile = new ShareSdk.UserProfile { userIcon = "", userName = "Newcomer", userID = "newcomer-" + Guid.NewGuid().ToString("N") };
+        if (GameHost.Find("btn_accept/img_duihao") == null)
         {
-            // Finished or skipped by another test: start it as the main view does for a new player.
-            PlayerPrefsManager.IsGuide = false;
-            player.CurrentState = PlayerState.Guide;
-            ViewManager.Ins.open(ViewDef.UIGuideView, 1);
+            Play.Do("press btn_accept");
         }
-        else if (!Play.Shown(ViewDef.UIGuideView))
-        {
-            ViewManager.Ins.open(ViewDef.UIGuideView, PlayerPrefsManager.GuideStep); // closed by another test
-        }
+        Restart(() => Play.Do("press btn_log"));
+        Assert.Equal(1, player.MaxLevel);
+        Assert.Equal(PlayerState.Guide, player.CurrentState);
+        Assert.True(Play.Shown(ViewDef.UIGuideView));
         var steps = new Dictionary<int, Action>
         {
             [1] = () =>
@@ -242,7 +246,7 @@ public class WorldJobsTests
             steps[step]();
             Assert.True(Play.Until(() => PlayerPrefsManager.GuideStep != step || PlayerPrefsManager.IsGuide, 30), "guide stuck at step " + step);
         }
-        Assert.Equal(Enumerable.Range(seen[0], 14 - seen[0]), seen);
+        Assert.Equal(Enumerable.Range(1, 13), seen);
         Assert.Equal(14, PlayerPrefsManager.GuideStep);
         Assert.Equal(PlayerState.idle, player.CurrentState);
         Assert.Equal(StrUtils.GetStr(GuideConfig.Get(14).strId), Play.Text("UIGuideView/txt_words"));
@@ -254,21 +258,10 @@ public class WorldJobsTests
         ViewManager.Ins.open(ViewDef.UITopInfoView);
         EndBoost(player);
         EndAuto(player);
-        NewDay(player); // the side job the guide started is claimed, so none is left running
-    }
-
-    [Fact]
-    public void SignRedDotShowsUntilTodayIsSigned()
-    {
-        Player player = Play.LoggedIn();
-        NewDay(player);
-        Assert.NotNull(GameHost.Find("btn_qiandao/img_qiandaored"));
-        Open(ViewDef.UISignView, "btn_qiandao");
-        Play.Do("press UISignView/btn_sign");
-        Assert.True(Play.Until(() => GameHost.Find("btn_qiandao/img_qiandaored") == null, 30));
-        Play.Until(() => Play.Shown(ViewDef.UICommonPromptView), 2);
-        ViewManager.Ins.close(ViewDef.UICommonPromptView);
-        ViewManager.Ins.close(ViewDef.UISignView);
+        // Back to the shared game's account.
+        ShareSdk.ShareClient.Profile = profile;
+        PlayerPrefs.SetString(APP.AppName + "AuthorizeInfo", authorized);
+        Restart(() => APP.Ins.Restart());
     }
 
     [Fact]
@@ -333,6 +326,14 @@ public class WorldJobsTests
         // Each chest is on the map once and once in what the sync sends.
         Assert.Equal(Math.Min(player.randomRewardList.Count, scene.bxPoints.Count), player.bxList.Count);
         Assert.Equal(player.bxList.Count, Chests().Count());
+    }
+
+    private static UIMainView MainView()
+    {
+        var views = (Dictionary<ViewDef, BaseEuiView>)typeof(ViewManager)
+            .GetField("views", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(ViewManager.Ins);
+        return (UIMainView)views[ViewDef.UIMainView];
     }
 
     private static GameScene Scene

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Numerics;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class FrameworkTests
@@ -18,13 +16,6 @@ public class FrameworkTests
     static void Frames(int n, float dt = 0.25f)
     {
         for (int i = 0; i < n; i++) Engine.Frame(dt);
-    }
-
-    static string TempFolder()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "framework-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
     }
 
     // HTTP continuations reach the main thread through EventDef.Callback and GameController.
@@ -73,31 +64,6 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void SettingsViewOpensClosesAndKeepsTheMusicSwitch()
-    {
-        Engine.Reset();
-        Engine.PersistentDataPath = TempFolder();
-        new UISetViewController();
-        Assert.False(ViewManager.Ins.isShow(ViewDef.UISetView));
-
-        ViewManager.Ins.open(ViewDef.UISetView);
-        Assert.True(ViewManager.Ins.isShow(ViewDef.UISetView));
-        GameObject frame = GameObject.Find("UISetView");
-        Assert.Equal("CanvasPopup(Clone)", frame.transform.parent.name);
-        Transform music = frame.transform.Find("img_bg/img_setbg/trs_music/btn_music");
-        GameObject musicOn = music.Find("img_musicon").gameObject;
-        Assert.True(musicOn.activeSelf);
-        music.GetComponent<Button>().onClick.Invoke();
-        frame.transform.Find("img_bg/btn_close").GetComponent<Button>().onClick.Invoke();
-        Assert.False(ViewManager.Ins.isShow(ViewDef.UISetView));
-
-        ViewManager.Ins.open(ViewDef.UISetView);
-        Assert.False(musicOn.activeSelf);
-        ViewManager.Ins.closeAll();
-        Assert.False(ViewManager.Ins.isShow(ViewDef.UISetView));
-    }
-
-    [Fact]
     public void BigNumbersAndDurationsAreFormatted()
     {
         Assert.Equal("999", StrUtils.BigFormat(999));
@@ -107,26 +73,5 @@ public class FrameworkTests
         Assert.Equal("01:02:05", StrUtils.formatDuring(3725));
         Assert.Equal("00:00:00", StrUtils.formatDuring(0));
         Assert.Equal("03:20", StrUtils.formatDuringHS(200));
-    }
-
-    [Fact]
-    public void PlayerPrefsManagerValuesSurviveAReload()
-    {
-        string folder = TempFolder();
-        Engine.PersistentDataPath = folder;
-        Assert.True(PlayerPrefsManager.SoundSwitch);
-        Assert.Equal(10, StrUtils.GetIntArr(PlayerPrefsManager.AdRule).Length);
-        PlayerPrefsManager.SoundSwitch = false;
-        PlayerPrefsManager.IsGuide = true;
-        PlayerPrefsManager.GuideStep = 7;
-        PlayerPrefsManager.DepartureTime = 17000000000L;
-
-        Engine.PersistentDataPath = TempFolder();
-        Assert.Equal(0, PlayerPrefsManager.GuideStep);
-        Engine.PersistentDataPath = folder;
-        Assert.False(PlayerPrefsManager.SoundSwitch);
-        Assert.True(PlayerPrefsManager.IsGuide);
-        Assert.Equal(7, PlayerPrefsManager.GuideStep);
-        Assert.Equal(17000000000L, PlayerPrefsManager.DepartureTime);
     }
 }

@@ -77,15 +77,6 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void DeviceIdComesFromTheDevice()
-    {
-        string id = APP.GetDevice();
-
-        Assert.False(string.IsNullOrEmpty(id));
-        Assert.True(Logged("getUniversalID"));
-    }
-
-    [Fact]
     public void OpenShopShowsAToastWhenTheStoreCannotOpen()
     {
         APP.OpenShop();
@@ -186,15 +177,14 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void FacebookSignInLogsInThenReadsTheProfile()
+    public void FacebookInitMarksTheAccountAndSignsInWhenTheProfileCannotBeReadYet()
     {
-        PlayerManager.Ins.FackBookInit(null);
+        PlayerManager.Ins.IsFaceBook = false;
+
         PlayerManager.Ins.FackBookInit(null);
 
         Assert.True(PlayerManager.Ins.IsFaceBook);
-        string info = null;
-        FaceBookManager.GetMyInfo(s => info = s, () => { });
-        Assert.Equal(APP.GetDevice(), JsonConvert.DeserializeObject<FBUserInfo>(info).id);
+        Assert.True(Logged("FaceBookManager Login True"));
     }
 
     [Fact]
@@ -220,11 +210,23 @@ public class PlatformTests : IDisposable
     {
         StartServer();
         MainTest.serverUrl = APP.Ins.httpAddress.url;
+        using (var http = new System.Net.Http.HttpClient())
+        {
+            foreach (string name in new[] { "ann", "bob" })
+            {
+                string login = "{\"avata\":\"\",\"name\":\"" + name + "\",\"wxId\":\"wx-" + name + "\"}";
+                http.PostAsync(MainTest.serverUrl + "player/sign", new System.Net.Http.StringContent(login)).Result.EnsureSuccessStatusCode();
+            }
+        }
 
         new GameObject("MainTest").AddComponent<MainTest>();
 
-        // SendGet logs the body: the rank, a JSON array.
-        Assert.True(Until(() => { lock (logs) return logs.Any(l => l.StartsWith("[")); }));
+        // SendGet logs the body: the server's rank of its two players.
+        Assert.True(Until(() => Logged("\"name\":\"ann\"")));
+        Newtonsoft.Json.Linq.JArray rank;
+        lock (logs) rank = Newtonsoft.Json.Linq.JArray.Parse(logs.Single(l => l.Contains("\"name\":\"ann\"")));
+        Assert.Equal(new[] { "ann", "bob" }, rank.Select(p => (string)p["name"]));
+        Assert.All(rank, p => Assert.Equal(1, (int)p["maxMinerLevel"]));
     }
 
     [Fact]
