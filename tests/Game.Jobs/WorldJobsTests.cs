@@ -215,7 +215,6 @@ public class WorldJobsTests
         {
             [1] = () =>
             {
-                if (player.GetRemainingIndex() < 0) player.Recycle(player.roleList[0], 0);
                 player.AddGold(player.MinerCost.GetCost(player.MaxLevel).Spend);
                 Play.Host.Run(0.1f);
                 Play.Do("press btn_kuaisubuy");
@@ -230,7 +229,7 @@ public class WorldJobsTests
             [9] = () =>
             {
                 Open(ViewDef.UITurntableView, "btn_choujiang");
-                Play.Do(GameHost.Find("UITurntableView/btn_start") != null ? "press UITurntableView/btn_start" : "press UITurntableView/btn_ad");
+                Play.Do("press UITurntableView/btn_start");
                 ClosePrompt();
             },
             [10] = () => { EndBoost(player); Play.Do("press btn_jiasu"); },
