@@ -28,6 +28,11 @@ public class GameHost
         Engine.StreamingAssetsPath = dataDir;
         Engine.ResourcesPath = resourcesDir;
         ServerUrl = serverUrl;
+        // The PK link's reader holds a pool thread and each heartbeat waits on another for its reply,
+        // which needs more pool work: a small pool would hold the game's HTTP answers back.
+        int workers, io;
+        ThreadPool.GetMinThreads(out workers, out io);
+        ThreadPool.SetMinThreads(Math.Max(workers, 16), io);
         PkServer = new PkServer.PkServerApp();
         PkServer.Start();
         StartClient.serverHost = "127.0.0.1";
