@@ -13,8 +13,8 @@ namespace PkServer
 {
     /// <summary>
     /// Takes LoginService.login and LoginService.broadcast(RpcParams) (StartClient, TCP) and
-    /// playerServer.login(uid) and playerServer.heartbeat(uid) (ConnectManager, UDP); relays each
-    /// broadcast to the other logged-in clients; CallClient calls the clients' GameCallback handlers.
+    /// playerServer.login(uid) and playerServer.heartbeat(uid) (ConnectManager, UDP); records each
+    /// broadcast in Broadcasts and sends nothing back for it; CallClient calls the clients' GameCallback handlers.
     /// Every message is a frame: a big-endian int32 length, then the body; over UDP one datagram.
     /// </summary>
     public class PkServerApp
@@ -249,21 +249,9 @@ namespace PkServer
                     {
                         RpcParams rpcParams = (RpcParams)Args(body, typeof(RpcParams))[0];
                         rpcParams.ConnId = peer.Id;
-                        Peer[] others;
                         lock (sync)
                         {
                             broadcasts.Add(rpcParams);
-                            others = peers.FindAll(p => p.LoggedIn && p != peer).ToArray();
-                        }
-                        RpcRequest relay = new RpcRequest();
-                        relay.ReqArgs = new object[] { rpcParams };
-                        relay.SeqId = Interlocked.Increment(ref seqid);
-                        relay.ServiceMethodName = LoginServiceBroadcast;
-                        relay.RequestType = MessageType.SERVICE;
-                        relay.Encode();
-                        foreach (Peer other in others)
-                        {
-                            Send(other, relay.Body.ToBinary());
                         }
                     }
                     else if (name == PlayerLogin)
