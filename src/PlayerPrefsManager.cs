@@ -72,11 +72,13 @@ public static class PlayerPrefsManager
         get
         {
             // 设备id只取一次
-            if (PlayerPrefs.GetString("Device", "") == "")
+            string device = PlayerPrefs.GetString("Device", "");
+            if (device == "")
             {
-                PlayerPrefs.SetString("Device", APP.GetDevice());
+                device = APP.GetDevice();
+                PlayerPrefs.SetString("Device", device);
             }
-            return PlayerPrefs.GetString("Device", "");
+            return device;
         }
     }
 }
