@@ -5,6 +5,7 @@ using System.Threading;
 using GALNONIX.Rpc.Serialize;
 using GALNONIX.Rpc.Tcp;
 using GALNONIX.Rpc.Tcp.Client.Duplex;
+using GALNONIX.Rpc.Tcp.Client.Simplex;
 using GALNONIX.Rpc.Tcp.Exception;
 using GALNONIX.Rpc.Udp.Client.Duplex;
 using PkServer;
@@ -128,6 +129,122 @@ public class RpcTests : IDisposable
         finally
         {
             handler.UnRegisterEvent(EventDef.UpdatePlayerStatus);
+        }
+    }
+
+    [Fact]
+    public void StartClientLinkClosedByTheServerIsReported()
+    {
+        ConnectStartClient();
+        Assert.True(WaitFor(() => server.Logins == 1));
+        RealRpcConnection lost = null;
+        RpcDuplexClient.INSTANCE.OnDisconnection(conn => lost = conn);
+
+        server.Stop();
+
+        Assert.True(WaitFor(() => lost != null));
+        Assert.False(lost.IsOpen);
+    }
+
+    [Fact]
+    public void ATcpLinkThatIsClosedFailsOnlyItsOwnCalls()
+    {
+        RpcConnectionManager manager = RpcConnectionManager.INSTANCE;
+        RealRpcConnection closed = (RealRpcConnection)manager.GetConnection("127.0.0.1", server.TcpPort, RpcConnectionType.DUPLEX);
+        RealRpcConnection other = (RealRpcConnection)manager.GetConnection("localhost", server.TcpPort, RpcConnectionType.DUPLEX);
+        RpcResult lost = null;
+        RpcResult kept = null;
+        try
+        {
+            // The stand-in never answers queryPlayerStatus.
+            closed.Invoke(PkServerConst.queryPlayerStatus, rs => lost = rs, new object[] { 42 });
+            other.Invoke(PkServerConst.queryPlayerStatus, rs => kept = rs, new object[] { 42 });
+
+            manager.RemoveConnection("127.0.0.1", server.TcpPort);
+
+            Assert.True(WaitFor(() => lost != null));
+            Assert.Throws<DisconnectionException>(() => lost.GetValue(typeof(long)));
+            Thread.Sleep(300);
+            Assert.Null(kept);
+        }
+        finally
+        {
+            manager.RemoveConnection("localhost", server.TcpPort);
+        }
+    }
+
+    [Fact]
+    public void RpcProxyCallsTheServerOverTcp()
+    {
+        try
+        {
+            RpcResult rs = RpcProxy.GetProxy("127.0.0.1", server.TcpPort).InvokeSync(PkServerConst.Heartbeat, new object[] { 42 });
+
+            // No player logged in on this link: the server answers 0.
+            Assert.Equal(0L, rs.GetValue(typeof(long)));
+        }
+        finally
+        {
+            RpcConnectionManager.INSTANCE.RemoveConnection("127.0.0.1", server.TcpPort);
+        }
+    }
+
+    [RpcService("Probe")]
+    public class ProbeCallback
+    {
+        [RpcMethod("ping")]
+        public void ping()
+        {
+        }
+    }
+
+    [Fact]
+    public void HandlersOfTwoServicesAreBothCalled()
+    {
+        RpcUdpDuplexClient udp = RpcUdpDuplexClient.Instance;
+        udp.Callback(new MyCallback());
+        udp.Callback(new ProbeCallback());
+        udp.Connect("127.0.0.1", server.UdpPort);
+        try
+        {
+            udp.Service(PkServerConst.Login, new object[] { 5 });
+            Assert.True(WaitFor(() => server.PlayerLogins.Length == 1));
+
+            Assert.Equal(MessageType.REPLY, Assert.Single(server.CallClient("GameCallback.kickOutMe", new object[0])).Body.Head.Type);
+            Assert.Equal(MessageType.REPLY, Assert.Single(server.CallClient("Probe.ping", new object[0])).Body.Head.Type);
+        }
+        finally
+        {
+            udp.Close();
+        }
+    }
+
+    [Fact]
+    public void AUdpLinkThatFailsIsReportedAndFailsItsPendingCalls()
+    {
+        RpcUdpDuplexClient udp = RpcUdpDuplexClient.Instance;
+        int lost = 0;
+        RpcResult result = null;
+        ManualResetEventSlim done = new ManualResetEventSlim();
+        // The handler is set before Connect, as a game sets it up.
+        udp.OnDisconnection(conn => Interlocked.Increment(ref lost));
+        udp.Connect("127.0.0.1", server.UdpPort);
+        try
+        {
+            udp.Invoke(PkServerConst.queryPlayerStatus, rs => { result = rs; done.Set(); }, new object[] { 42 });
+            server.Stop();
+            // The next datagram is refused, which fails the link's reading.
+            udp.Service(PkServerConst.Login, new object[] { 5 });
+
+            Assert.True(done.Wait(5000));
+            Assert.Throws<DisconnectionException>(() => result.GetValue(typeof(long)));
+            Thread.Sleep(300);
+            Assert.Equal(1, lost);
+        }
+        finally
+        {
+            udp.OnDisconnection(null);
+            udp.Close();
         }
     }
 

@@ -27,11 +27,12 @@ namespace GALNONIX.Rpc.Tcp {
 		public bool Process (RpcConnection conn)
 		{
 			TProtocol iprot = conn.Proto;
+			// Blocks until a full binary frame has been read. A failed read (the link closed or
+			// dropped, or proto is null) is thrown to the reading loop, which ends the connection.
+			byte[] frame = iprot.ReadBinary ();
 
 			try {
-				// Blocks until a full binary frame has been read. If proto is null, this throws
-				// and the catch below swallows it.
-				RpcBody body = RpcBody.FromBuffer (iprot.ReadBinary ());
+				RpcBody body = RpcBody.FromBuffer (frame);
 				APP.SendLog("Process--------" + body.Head.Type, APP.LogType.Error);
 
                 switch (body.Head.Type) {

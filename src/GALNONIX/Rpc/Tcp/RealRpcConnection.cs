@@ -21,10 +21,9 @@ namespace GALNONIX.Rpc.Tcp {
     public class RealRpcConnection : RpcConnection
 	{ 
 		/// <summary>
-		/// Static and shared by all TCP connections, the same as the UDP table but a separate
-		/// instance.
+		/// This connection's pending calls, so Destroy fails only its own.
 		/// </summary>
-		private static Hashtable transMap = Hashtable.Synchronized (new Hashtable());
+		private Hashtable transMap = Hashtable.Synchronized (new Hashtable());
         private static DuplexProcessor processor = new DuplexProcessor();
 
 		
@@ -177,8 +176,7 @@ namespace GALNONIX.Rpc.Tcp {
 		{
 			RealRpcConnection conn=(RealRpcConnection) obj;
 			try {
-				// Process errors are only logged and never end the loop; only Close, which sets
-				// proto to null, stops it.
+				// Process throws only when the link fails; that ends the loop, as Close does.
 				while (proto!=null) { 
 					try {
 
@@ -187,6 +185,7 @@ namespace GALNONIX.Rpc.Tcp {
 						Debug.Log("Process " + e.Message);
 						Logger.LogUI("Process "+e.Message);
 						APP.SendLog("Process " + e.Message, APP.LogType.Error);
+						break;
 					}
 				}
 			} catch (System.Exception e) {
@@ -278,10 +277,12 @@ namespace GALNONIX.Rpc.Tcp {
 				return;
 			}
 				
-			// Fails the pending calls of all TCP connections because the table is shared.
+			// Fails the pending calls of this connection. Only the entries walked are removed, so a
+			// call added meanwhile is not dropped without an answer.
 			IDictionaryEnumerator rospEnum = ((Hashtable)transMap.Clone()).GetEnumerator ();
 			while (rospEnum.MoveNext()) { 
 				RpcDuplexClientTransaction clientTransaction = (RpcDuplexClientTransaction)rospEnum.Value;
+				transMap.Remove(rospEnum.Key);
 	
 				try {
 			
@@ -294,8 +295,6 @@ namespace GALNONIX.Rpc.Tcp {
 				}
 				
 			}
-
-			transMap.Clear();
 		}
 
 	}

@@ -74,18 +74,18 @@ namespace GALNONIX.Rpc.Tcp {
 				}
 				UnityEngine.Debug.Log (transactions.Count + "----trans size after");
 			}
-				
-			// A one-shot timer is rebuilt after each pass. If the pass throws, the catch skips
-			// this and the sweep stops for good.
-			tranTimeout.Dispose();
-				tranTimeout = null;
-				tranTimeout = new System.Threading.Timer(new TimerCallback(this.TimeoutTransactionDetector), null,
-				RpcConnectionManager.maxTransactionTime, 0);
 			}
 			catch(System.Exception e){
 				UnityEngine.Debug.LogError("TimeoutTransactionDetector:" + e.ToString());
 
 				APP.SendLog("TimeoutTransactionDetector:" + e.ToString(), APP.LogType.Error);
+			}
+			finally {
+			// A one-shot timer is rebuilt after each pass, also after one that threw.
+			tranTimeout.Dispose();
+				tranTimeout = null;
+				tranTimeout = new System.Threading.Timer(new TimerCallback(this.TimeoutTransactionDetector), null,
+				RpcConnectionManager.maxTransactionTime, 0);
 			}
 		}
 		
@@ -115,9 +115,9 @@ namespace GALNONIX.Rpc.Tcp {
 				string key = address + ":" + port;
 				RpcConnection conn = (RpcConnection)connsStubs [key];
 				if (conn == null) {
-					// Only DUPLEX and TCP_NONBLOCK use TCP; every other type, UNKNOW included,
+					// SIMPLEX, DUPLEX and TCP_NONBLOCK use TCP; every other type, UNKNOW included,
 					// opens UDP.
-					if (type==RpcConnectionType.DUPLEX || type==RpcConnectionType.TCP_NONBLOCK) {
+					if (type==RpcConnectionType.SIMPLEX || type==RpcConnectionType.DUPLEX || type==RpcConnectionType.TCP_NONBLOCK) {
 						conn = new RealRpcConnection (address, port, RpcConnectionPosition.CLIENT, type);
 
 					} else {

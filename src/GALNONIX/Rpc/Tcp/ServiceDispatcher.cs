@@ -12,9 +12,6 @@ namespace GALNONIX.Rpc.Tcp
 
         public void Regist(object service)
         {
-            // Clearing first means each call replaces the whole table, so only the last registered
-            // service's methods stay reachable.
-            this.serviceMethods.Clear();
             RpcServiceAttribute[] arr_service = service.GetType().GetCustomAttributes(typeof(RpcServiceAttribute), true) as RpcServiceAttribute[];
             if (arr_service != null && arr_service.Length == 1)
             {
@@ -26,9 +23,8 @@ namespace GALNONIX.Rpc.Tcp
                     if (arr_method != null && arr_method.Length == 1 && arr_method[0].Value.Length > 0)
                     {
                         var methodName = arr_service[0].Value + "." + arr_method[0].Value;
-                        // Add throws when two names hash to the same key, leaving the table partly
-                        // filled.
-                        this.serviceMethods.Add(Utils.StringHashCode(methodName), new Service(m, service));
+                        // Each service adds its methods; one registered again replaces its own entries.
+                        this.serviceMethods[Utils.StringHashCode(methodName)] = new Service(m, service);
                     }
                 }
             }

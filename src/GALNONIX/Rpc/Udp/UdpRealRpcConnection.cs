@@ -20,10 +20,9 @@ namespace GALNONIX.Rpc.Udp {
 	{
 		
 		/// <summary>
-		/// Static, so every UDP connection shares one pending-call table keyed by seqid. Seqids
-		/// stay unique across connections because RpcConnectionManager hands them out.
+		/// This connection's pending calls keyed by seqid, so Destroy fails only its own.
 		/// </summary>
-		private static Hashtable transMap = Hashtable.Synchronized(new Hashtable());
+		private Hashtable transMap = Hashtable.Synchronized(new Hashtable());
 		
 		
 		private RpcConnectionPosition position = RpcConnectionPosition.CLIENT;
@@ -175,8 +174,8 @@ namespace GALNONIX.Rpc.Udp {
 		}
 		
 		/// <summary>
-		/// Runs on the pool thread. If Process throws, the disconnection event fires and Destroy
-		/// fails the pending calls. The loop goes on until Close sets proto to null.
+		/// Runs on the pool thread. If Process throws, the link has failed: the disconnection event
+		/// fires, Close ends the loop and Destroy fails the pending calls.
 		/// </summary>
 		public void ReadMessage (Object obj)
 		{
@@ -193,8 +192,9 @@ namespace GALNONIX.Rpc.Udp {
 						{
 							this.GetDisconnectionEvent().Invoke(self);
 						}
-						// Destroy returns early while the transport is still open, so pending
-						// calls are failed only once the transport has closed.
+						// Destroy returns early while the transport is still open, so Close goes
+						// first.
+						self.Close();
 						self.Destroy();
 					}
 				}
@@ -279,12 +279,13 @@ namespace GALNONIX.Rpc.Udp {
 				return;
 			}
 				
-			// Because transMap is shared, this fails the pending calls of every UDP connection,
-			// not just this one. Each failure is caught so one bad callback does not stop the
-			// rest.
+			// Fails this connection's pending calls. Each failure is caught so one bad callback
+			// does not stop the rest. Only the entries walked are removed, so a call added
+			// meanwhile is not dropped without an answer.
 			IDictionaryEnumerator rospEnum = ((Hashtable)transMap.Clone()).GetEnumerator ();
 			while (rospEnum.MoveNext()) { 
 				RpcDuplexClientTransaction clientTransaction = (RpcDuplexClientTransaction)rospEnum.Value;
+				transMap.Remove (rospEnum.Key);
 	
 				try {
 			
@@ -296,9 +297,6 @@ namespace GALNONIX.Rpc.Udp {
 				}
 				
 			}
-
-			// Cleared after the walk, so an entry is never removed while it is being enumerated.
-			transMap.Clear ();
 		}
 
 		RpcDuplexClientTransaction RpcConnection.GetClientTransaction (int seqid)

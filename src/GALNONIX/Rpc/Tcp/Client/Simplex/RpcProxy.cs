@@ -57,7 +57,7 @@ namespace GALNONIX.Rpc.Tcp.Client.Simplex
         /// </summary>
         public RpcResult InvokeSync(ExtendsMessage extMsg, String serviceMethodName, Object[] args)
         {
-            var sync = new System.Threading.AutoResetEvent(false);
+            using var sync = new System.Threading.AutoResetEvent(false);
             RpcResult rs = null;
             // The callback stores the result in the captured rs and then signals the waiting
             // thread.
@@ -85,7 +85,7 @@ namespace GALNONIX.Rpc.Tcp.Client.Simplex
         /// </summary>
         public RpcResult InvokeSync(String serviceMethodName, Object[] args)
         {
-            var sync = new System.Threading.AutoResetEvent(false);
+            using var sync = new System.Threading.AutoResetEvent(false);
             RpcResult rs = null;
             Action<RpcResult> processCallback = (RpcResult t) => {
                 rs = t;

@@ -50,6 +50,7 @@ namespace GALNONIX.Rpc.Udp.Client.Duplex {
 			// throws.
 			conn = ((UdpRealRpcConnection)connManager.GetConnection (address, port, RpcConnectionType.UDP_DUPLEX));
 			conn.Dispatcher = dispatcher;
+			conn.SetDisconnectionEvent (rpcEvent);
 			return true;
 		}
 		
@@ -156,8 +157,7 @@ namespace GALNONIX.Rpc.Udp.Client.Duplex {
 			this.rpcEvent = rpcEvent;
 			if (conn != null)
 			{
-				// A handler set before Connect is only stored here; it is not attached to the
-				// connection that Connect later makes.
+				// A handler set before Connect is attached by Connect.
 				conn.SetDisconnectionEvent(rpcEvent);
 			}
 		}
