@@ -405,10 +405,20 @@ public class Player
         Data.randomRewardList = bxList;
         var datainfo = JsonConvert.SerializeObject(Data);
 
-
+        SynchronizeData sent = data;
         data = null;
         HTTP.Ins.HttpAsyncPost("/player/sync", datainfo, (str) =>
         {
+            //同步失败时把这次的增量放回去，下次同步再带上
+            if (string.IsNullOrEmpty(str))
+            {
+                SingletonObject<EventMgrHelper>.Ins.PushEventEx(EventDef.Callback, () =>
+                {
+                    Data.gold = (BigInteger.Parse(Data.gold) + BigInteger.Parse(sent.gold)).ToString();
+                    Data.mergeCount += sent.mergeCount;
+                    Data.recycleCount += sent.recycleCount;
+                });
+            }
         }, true);
     }
 
@@ -564,17 +574,17 @@ public class Player
     /// </summary>
     public void AddGold(BigInteger added)
     {
-        AddGold((float)added);
-    }
-
-    public void AddGold(float added)
-    {
-        Data.gold = ((BigInteger)(float.Parse(Data.gold) + added)).ToString();
-        gold = (BigInteger)((float)Gold + added);
+        Data.gold = (BigInteger.Parse(Data.gold) + added).ToString();
+        gold = Gold + added;
         if (gold < 0)
             gold = 0;
         //事件通知改变
         SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
+    }
+
+    public void AddGold(float added)
+    {
+        AddGold((BigInteger)added);
     }
 
     /// <summary>
@@ -729,7 +739,7 @@ public class Player
         uid = info.id;
         icon = info.avata;
         diamond = info.diamond;
-        gold = new BigInteger(float.Parse(info.gold));
+        gold = BigInteger.Parse(info.gold);
         name = info.name;
         wxID = info.wxId;
         offLineSeconds = info.offLineSeconds;

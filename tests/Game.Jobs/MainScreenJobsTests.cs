@@ -28,7 +28,19 @@ public class MainScreenJobsTests
         Assert.True(player.Gold >= gold + 2 * income);
         Assert.True(Play.Until(() => Play.Text("UIMainView/txt_shouru") == StrUtils.BigFormat(player.Gold), 2));
 
-        player.AddGold(new BigInteger(5000));
+        // A billion and seven adds to the last coin.
+        BigInteger had = player.Gold;
+        player.AddGold(new BigInteger(1000000007));
+        Assert.Equal(had + 1000000007, player.Gold);
+        player.AddGold(new BigInteger(-1000000007));
+
+        // A sync the server does not take keeps its gold for the next one.
+        BigInteger added = 5000 + 100 * income;
+        player.AddGold(added);
+        HttpServerAddress live = APP.Ins.httpAddress;
+        APP.Ins.httpAddress = new HttpServerAddress(Play.Host.ServerUrl + "offline/");
+        player.Sync();
+        APP.Ins.httpAddress = live;
         Assert.True(Play.Until(() => BigInteger.Abs(ServerGold(player) - player.Gold) <= 3 * income, 11));
     }
 
