@@ -1441,13 +1441,6 @@ public class Player
                         CommonPromptTips tips = new CommonPromptTips();
                         tips.isShowAd = false;
                         tips.count = 1000;
-                        tips.cleAction = () =>
-                        {
-
-                            diamond += 1000;
-                            SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
-
-                        };
                         BaseClass<ViewManager>.Ins.open(ViewDef.UICommonPromptView, TipsType.Diamand1, tips);
                         BaseClass<PlayerManager>.Ins.Player.AddDiamand(1000);
                     };

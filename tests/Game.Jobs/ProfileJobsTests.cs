@@ -28,7 +28,9 @@ public class ProfileJobsTests
         Assert.Equal(diamonds + 1000, p.Diamond);
         Play.Host.Run(0.2f);
         Assert.Equal((diamonds + 1000).ToString(), Play.Text("UIPlayerView/txt_myzuanshishuliang"));
-        ViewManager.Ins.close(ViewDef.UICommonPromptView);
+        // The reward's close button adds nothing more.
+        Play.CloseReward();
+        Assert.Equal(diamonds + 1000, p.Diamond);
         Play.Do("press UIPlayerView/btn_return");
     }
 
