@@ -1237,6 +1237,7 @@ public class Player
                 && bxList[i].randomRewardType.Equals(typeStr))
             {
                 bxList.RemoveAt(i);
+                break;
             }
         }
         randomRewardList.Remove(typeStr + "_" + count);
@@ -1250,6 +1251,7 @@ public class Player
                 && Data.randomRewardList[i].randomRewardCount == count)
             {
                 Data.randomRewardList.RemoveAt(i);
+                break;
             }
         }
 

@@ -97,6 +97,29 @@ public class WorldJobsTests
     }
 
     [Fact]
+    public void OpeningAChestLeavesAnotherOfTheSameKindAndAmount()
+    {
+        Player player = Play.LoggedIn();
+        for (int i = 0; i < 5 && Chests().Count() > 2; i++)
+        {
+            Tap(Chests().First().gameObject);
+        }
+        foreach (string count in new[] { "77", "78", "77" })
+        {
+            Scene.CreateBx("COINS", count);
+            player.randomRewardList.Add("COINS_" + count);
+        }
+        int waiting = player.bxList.Count;
+
+        Tap(Chests().First(b => b.count == "77").gameObject);
+        Play.Host.Frame();
+        Assert.Equal(waiting - 1, player.bxList.Count);
+        Assert.Single(player.bxList, b => b.randomRewardCount == "77");
+        Assert.Single(player.randomRewardList, c => c == "COINS_77");
+        ViewManager.Ins.close(ViewDef.UICommonPromptView);
+    }
+
+    [Fact]
     public void AdGoldPaysWhenTooPoorToQuickBuy()
     {
         Player player = Play.LoggedIn();
