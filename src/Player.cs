@@ -496,7 +496,8 @@ public class Player
                     {
                         from = entitys[i];
                         to = GetSame(i + 1, from.id);
-                        if (to != null)
+                        //最高等级的矿不能再合成
+                        if (to != null && from.id < CharacterConfig.config.datas[CharacterConfig.config.datas.Count - 1].id)
                         {
                             ishcIng = true;
                             break;
@@ -537,6 +538,9 @@ public class Player
                                 ishcIng = false;
                             };
                             BaseClass<ViewManager>.Ins.open(ViewDef.UISkinLevel, new object[] { confirmAction, cancelAction, from.id });
+                            //等待界面选择，选择后再继续自动合成
+                            isWait = false;
+                            ishcIng = false;
                         }
                         else
                         {

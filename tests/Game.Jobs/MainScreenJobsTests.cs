@@ -317,6 +317,35 @@ public class MainScreenJobsTests
         Play.CloseReward();
     }
 
+    [Fact]
+    public void AutoMergeWaitsForTheSkinOfferItOpens()
+    {
+        Player player = Ready();
+        Miner(player, 1);
+        Miner(player, 1);
+        int count = player.entitys.Count;
+        RandomConfig config = RandomConfig.Get(7);
+        string rate = config.rewardRate;
+        config.rewardRate = "1";
+        player.SetAuto(true);
+        try
+        {
+            Assert.True(Play.Until(() => Play.Shown(ViewDef.UISkinLevel), 10));
+            // While the offer waits, later rolls neither merge the pair nor open it again.
+            config.rewardRate = "0";
+            Play.Host.Run(2);
+            Assert.Equal(count, player.entitys.Count);
+        }
+        finally
+        {
+            player.SetAuto(false);
+            config.rewardRate = rate;
+        }
+        Play.Do("press UISkinLevel/btn_close");
+        Assert.Equal(count - 1, player.entitys.Count);
+        Play.CloseReward();
+    }
+
     /// <summary>Logged in, with no auto-merge running from an earlier play.</summary>
     private static Player Ready()
     {
