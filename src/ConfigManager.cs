@@ -66,9 +66,8 @@ public class ConfigManager : BaseClass<ConfigManager> {
             // server's.
             if (!System.IO.File.Exists(jsonfile) || oldVer != newVer)
             {
-                // The version is stored before the request returns; after an empty response with a
-                // cached file present, later runs treat the old file as current.
-                PlayerPrefs.SetString(APP.AppName + fileName, newVer);
+                // The version is stored only once the new file is written, so a failed download
+                // is tried again on the next run.
                 HTTP.Ins.HttpAsyncGet("/res/get/"+ GetResName(fileName), (str) =>
                {
                    Debug.Log(fileName+":"+str);
@@ -87,6 +86,7 @@ public class ConfigManager : BaseClass<ConfigManager> {
                    // WriteAllLines adds a line break after the response text.
                    System.IO.File.WriteAllLines(jsonfile,new string[] {str });
                    EventMgrHelper.Ins.PushEventEx(EventDef.Callback, () => {
+                       PlayerPrefs.SetString(APP.AppName + fileName, newVer);
                        jsons.RemoveAt(0);
                        LoadJson(action);
                    });

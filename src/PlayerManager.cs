@@ -60,8 +60,11 @@ public class PlayerManager : BaseClass<PlayerManager>
     {
         FaceBookManager.Init(() =>
         {
-            // Set as soon as the SDK init callback runs, before any login result.
+            // Set as soon as the SDK init callback runs, before any login result; the caller's
+            // action runs then too.
             isfacebook = true;
+            if (action != null)
+                action();
             FaceBookManager.GetMyInfo((info => {
                 if (!string.IsNullOrEmpty(info))
                 {

@@ -13,7 +13,7 @@ using UnityEngine;
 using Xunit;
 
 // APP's platform calls through the device stand-in, the Facebook sign-in, and the scripts that reach the game
-// server stand-in (Player.Inquire, MainTest, Creach, APP.SendLog), and the socket layer under Request.
+// server stand-in (Player.Inquire, MainTest, Creach, APP.SendLog, ConfigManager), and the socket layer under Request.
 public class PlatformTests : IDisposable
 {
     readonly List<string> logs = new List<string>();
@@ -177,12 +177,42 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
+    public void AFailedTableDownloadKeepsTheOldVersionSoTheNextStartTriesAgain()
+    {
+        StartServer();
+        server.Stop(); // the download fails
+        UpdateManager.Ins.verData = new VerData { task = "2" };
+        string saved = Engine.PersistentDataPath;
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "tables-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            string key = APP.AppName + TaskConfig.configName;
+            PlayerPrefs.SetString(key, "1");
+            File.WriteAllText(PathUtils.JsonSavePath + TaskConfig.configName + ".json", "[]");
+            bool done = false;
+
+            ConfigManager.Ins.jsons.Add(TaskConfig.configName);
+            ConfigManager.Ins.LoadJson(() => done = true);
+
+            Assert.True(Until(() => done));
+            Assert.Equal("1", PlayerPrefs.GetString(key));
+        }
+        finally
+        {
+            Directory.Delete(Engine.PersistentDataPath, true);
+            Engine.PersistentDataPath = saved;
+        }
+    }
+
+    [Fact]
     public void FacebookInitMarksTheAccountAndSignsInWhenTheProfileCannotBeReadYet()
     {
         PlayerManager.Ins.IsFaceBook = false;
+        bool done = false;
 
-        PlayerManager.Ins.FackBookInit(null);
+        PlayerManager.Ins.FackBookInit(() => done = true);
 
+        Assert.True(done);
         Assert.True(PlayerManager.Ins.IsFaceBook);
         Assert.True(Logged("FaceBookManager Login True"));
     }
