@@ -204,7 +204,7 @@ public class APP : BaseClass<APP>
         {
             return;
         }
-        if (type == LogType.Log && bool.Parse(UpdateManager.Ins.verData.isLog))
+        if (type == LogType.Log && !bool.Parse(UpdateManager.Ins.verData.isLog))
         {
             return;
         }

@@ -44,6 +44,11 @@ public class ConnectManager : SingletonObject<ConnectManager>
             rpcClient.Close();
         }
         rpcClient = null;
+        if (Mytimer != null)
+        {
+            Mytimer.Stop();
+            Mytimer = null;
+        }
     }
 
     private void Login(object o)
@@ -67,7 +72,7 @@ public class ConnectManager : SingletonObject<ConnectManager>
         // Clearing the timer lets a later Login start a fresh one.
         if (BaseClass<APP>.Ins.isPlaying==false)
         {
-            Mytimer.Stop();
+            ((Timer)sender).Stop();
             Mytimer = null;
             return;
         }

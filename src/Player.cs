@@ -1341,7 +1341,8 @@ public class Player
             Debug.Log("DiamandReport:" + msg);
             Action callback = () =>
             {
-                diamond += int.Parse(count);
+                if (!string.IsNullOrEmpty(msg))
+                    diamond += int.Parse(count);
                 SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
                 if (action != null)
                     action();

@@ -160,7 +160,7 @@ public class PlatformTests : IDisposable
     public void SendLogPostsLogsToInfoAndErrorsToError()
     {
         StartServer();
-        UpdateManager.Ins.verData = new VerData { isLog = "false" };
+        UpdateManager.Ins.verData = new VerData { isLog = "true" };
         TextWriter console = Console.Out;
         ConsoleTee tee = new ConsoleTee(console);
         Console.SetOut(tee);
