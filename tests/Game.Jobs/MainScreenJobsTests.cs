@@ -278,7 +278,15 @@ public class MainScreenJobsTests
 
         Assert.True(Play.Until(() => player.IsAuto, 2));
         Assert.Equal("03:00", Play.Text("btn_auto/txt_auto"));
-        Assert.True(Play.Until(() => player.entitys.GroupBy(e => e.id).All(g => g.Count() == 1), 60));
+        // A skin offer that shows waits for the player's answer.
+        Assert.True(Play.Until(() =>
+        {
+            if (Play.Shown(ViewDef.UISkinLevel))
+            {
+                Play.Do("press UISkinLevel/btn_close");
+            }
+            return player.entitys.GroupBy(e => e.id).All(g => g.Count() == 1);
+        }, 60));
         Assert.True(Play.Until(() => !player.IsAuto, 180));
         Assert.InRange(Clock.Ins.Now - start, 179000, 182000);
         Assert.Null(GameHost.Find("btn_auto/txt_auto"));

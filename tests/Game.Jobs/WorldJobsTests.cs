@@ -100,9 +100,9 @@ public class WorldJobsTests
     public void OpeningAChestLeavesAnotherOfTheSameKindAndAmount()
     {
         Player player = Play.LoggedIn();
-        for (int i = 0; i < 5 && Chests().Count() > 2; i++)
+        for (int i = 0; i < 5 && player.bxList.Count > Scene.bxPoints.Count - 3; i++)
         {
-            Tap(Chests().First().gameObject);
+            OpenChest(Chests().First());
         }
         foreach (string count in new[] { "77", "78", "77" })
         {
@@ -111,12 +111,14 @@ public class WorldJobsTests
         }
         int waiting = player.bxList.Count;
 
-        Tap(Chests().First(b => b.count == "77").gameObject);
-        Play.Host.Frame();
+        OpenChest(Chests().First(b => b.count == "77"));
         Assert.Equal(waiting - 1, player.bxList.Count);
         Assert.Single(player.bxList, b => b.randomRewardCount == "77");
         Assert.Single(player.randomRewardList, c => c == "COINS_77");
-        ViewManager.Ins.close(ViewDef.UICommonPromptView);
+        foreach (Baoxiang box in Chests().Where(b => b.count == "77" || b.count == "78").ToList())
+        {
+            OpenChest(box);
+        }
     }
 
     [Fact]
@@ -507,6 +509,14 @@ public class WorldJobsTests
         Engine.MousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
         go.SendMessage("OnMouseDown");
         go.SendMessage("OnMouseUp");
+    }
+
+    /// <summary>Taps the chest and closes its reward.</summary>
+    private static void OpenChest(Baoxiang box)
+    {
+        Tap(box.gameObject);
+        Play.Host.Frame();
+        ViewManager.Ins.close(ViewDef.UICommonPromptView);
     }
 
     private static IEnumerable<Baoxiang> Chests()
