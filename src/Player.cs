@@ -405,10 +405,20 @@ public class Player
         Data.randomRewardList = bxList;
         var datainfo = JsonConvert.SerializeObject(Data);
 
-
+        SynchronizeData sent = data;
         data = null;
         HTTP.Ins.HttpAsyncPost("/player/sync", datainfo, (str) =>
         {
+            //同步失败时把这次的增量放回去，下次同步再带上
+            if (string.IsNullOrEmpty(str))
+            {
+                SingletonObject<EventMgrHelper>.Ins.PushEventEx(EventDef.Callback, () =>
+                {
+                    Data.gold = (BigInteger.Parse(Data.gold) + BigInteger.Parse(sent.gold)).ToString();
+                    Data.mergeCount += sent.mergeCount;
+                    Data.recycleCount += sent.recycleCount;
+                });
+            }
         }, true);
     }
 
@@ -486,7 +496,8 @@ public class Player
                     {
                         from = entitys[i];
                         to = GetSame(i + 1, from.id);
-                        if (to != null)
+                        //最高等级的矿不能再合成
+                        if (to != null && from.id < CharacterConfig.config.datas[CharacterConfig.config.datas.Count - 1].id)
                         {
                             ishcIng = true;
                             break;
@@ -527,6 +538,9 @@ public class Player
                                 ishcIng = false;
                             };
                             BaseClass<ViewManager>.Ins.open(ViewDef.UISkinLevel, new object[] { confirmAction, cancelAction, from.id });
+                            //等待界面选择，选择后再继续自动合成
+                            isWait = false;
+                            ishcIng = false;
                         }
                         else
                         {
@@ -564,17 +578,17 @@ public class Player
     /// </summary>
     public void AddGold(BigInteger added)
     {
-        AddGold((float)added);
-    }
-
-    public void AddGold(float added)
-    {
-        Data.gold = ((BigInteger)(float.Parse(Data.gold) + added)).ToString();
-        gold = (BigInteger)((float)Gold + added);
+        Data.gold = (BigInteger.Parse(Data.gold) + added).ToString();
+        gold = Gold + added;
         if (gold < 0)
             gold = 0;
         //事件通知改变
         SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
+    }
+
+    public void AddGold(float added)
+    {
+        AddGold((BigInteger)added);
     }
 
     /// <summary>
@@ -729,7 +743,7 @@ public class Player
         uid = info.id;
         icon = info.avata;
         diamond = info.diamond;
-        gold = new BigInteger(float.Parse(info.gold));
+        gold = BigInteger.Parse(info.gold);
         name = info.name;
         wxID = info.wxId;
         offLineSeconds = info.offLineSeconds;
@@ -1227,6 +1241,7 @@ public class Player
                 && bxList[i].randomRewardType.Equals(typeStr))
             {
                 bxList.RemoveAt(i);
+                break;
             }
         }
         randomRewardList.Remove(typeStr + "_" + count);
@@ -1240,6 +1255,7 @@ public class Player
                 && Data.randomRewardList[i].randomRewardCount == count)
             {
                 Data.randomRewardList.RemoveAt(i);
+                break;
             }
         }
 
@@ -1325,7 +1341,8 @@ public class Player
             Debug.Log("DiamandReport:" + msg);
             Action callback = () =>
             {
-                diamond += int.Parse(count);
+                if (!string.IsNullOrEmpty(msg))
+                    diamond += int.Parse(count);
                 SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
                 if (action != null)
                     action();
@@ -1431,13 +1448,6 @@ public class Player
                         CommonPromptTips tips = new CommonPromptTips();
                         tips.isShowAd = false;
                         tips.count = 1000;
-                        tips.cleAction = () =>
-                        {
-
-                            diamond += 1000;
-                            SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
-
-                        };
                         BaseClass<ViewManager>.Ins.open(ViewDef.UICommonPromptView, TipsType.Diamand1, tips);
                         BaseClass<PlayerManager>.Ins.Player.AddDiamand(1000);
                     };

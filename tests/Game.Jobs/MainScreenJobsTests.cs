@@ -28,7 +28,19 @@ public class MainScreenJobsTests
         Assert.True(player.Gold >= gold + 2 * income);
         Assert.True(Play.Until(() => Play.Text("UIMainView/txt_shouru") == StrUtils.BigFormat(player.Gold), 2));
 
-        player.AddGold(new BigInteger(5000));
+        // A billion and seven adds to the last coin.
+        BigInteger had = player.Gold;
+        player.AddGold(new BigInteger(1000000007));
+        Assert.Equal(had + 1000000007, player.Gold);
+        player.AddGold(new BigInteger(-1000000007));
+
+        // A sync the server does not take keeps its gold for the next one.
+        BigInteger added = 5000 + 100 * income;
+        player.AddGold(added);
+        HttpServerAddress live = APP.Ins.httpAddress;
+        APP.Ins.httpAddress = new HttpServerAddress(Play.Host.ServerUrl + "offline/");
+        player.Sync();
+        APP.Ins.httpAddress = live;
         Assert.True(Play.Until(() => BigInteger.Abs(ServerGold(player) - player.Gold) <= 3 * income, 11));
     }
 
@@ -266,7 +278,15 @@ public class MainScreenJobsTests
 
         Assert.True(Play.Until(() => player.IsAuto, 2));
         Assert.Equal("03:00", Play.Text("btn_auto/txt_auto"));
-        Assert.True(Play.Until(() => player.entitys.GroupBy(e => e.id).All(g => g.Count() == 1), 60));
+        // A skin offer that shows waits for the player's answer.
+        Assert.True(Play.Until(() =>
+        {
+            if (Play.Shown(ViewDef.UISkinLevel))
+            {
+                Play.Do("press UISkinLevel/btn_close");
+            }
+            return player.entitys.GroupBy(e => e.id).All(g => g.Count() == 1);
+        }, 60));
         Assert.True(Play.Until(() => !player.IsAuto, 180));
         Assert.InRange(Clock.Ins.Now - start, 179000, 182000);
         Assert.Null(GameHost.Find("btn_auto/txt_auto"));
@@ -302,6 +322,35 @@ public class MainScreenJobsTests
         {
             Play.Do("press UISkinLevel/btn_close");
         }
+        Play.CloseReward();
+    }
+
+    [Fact]
+    public void AutoMergeWaitsForTheSkinOfferItOpens()
+    {
+        Player player = Ready();
+        Miner(player, 1);
+        Miner(player, 1);
+        int count = player.entitys.Count;
+        RandomConfig config = RandomConfig.Get(7);
+        string rate = config.rewardRate;
+        config.rewardRate = "1";
+        player.SetAuto(true);
+        try
+        {
+            Assert.True(Play.Until(() => Play.Shown(ViewDef.UISkinLevel), 10));
+            // While the offer waits, later rolls neither merge the pair nor open it again.
+            config.rewardRate = "0";
+            Play.Host.Run(2);
+            Assert.Equal(count, player.entitys.Count);
+        }
+        finally
+        {
+            player.SetAuto(false);
+            config.rewardRate = rate;
+        }
+        Play.Do("press UISkinLevel/btn_close");
+        Assert.Equal(count - 1, player.entitys.Count);
         Play.CloseReward();
     }
 

@@ -97,6 +97,31 @@ public class WorldJobsTests
     }
 
     [Fact]
+    public void OpeningAChestLeavesAnotherOfTheSameKindAndAmount()
+    {
+        Player player = Play.LoggedIn();
+        for (int i = 0; i < 5 && player.bxList.Count > Scene.bxPoints.Count - 3; i++)
+        {
+            OpenChest(Chests().First());
+        }
+        foreach (string count in new[] { "77", "78", "77" })
+        {
+            Scene.CreateBx("COINS", count);
+            player.randomRewardList.Add("COINS_" + count);
+        }
+        int waiting = player.bxList.Count;
+
+        OpenChest(Chests().First(b => b.count == "77"));
+        Assert.Equal(waiting - 1, player.bxList.Count);
+        Assert.Single(player.bxList, b => b.randomRewardCount == "77");
+        Assert.Single(player.randomRewardList, c => c == "COINS_77");
+        foreach (Baoxiang box in Chests().Where(b => b.count == "77" || b.count == "78").ToList())
+        {
+            OpenChest(box);
+        }
+    }
+
+    [Fact]
     public void AdGoldPaysWhenTooPoorToQuickBuy()
     {
         Player player = Play.LoggedIn();
@@ -484,6 +509,14 @@ public class WorldJobsTests
         Engine.MousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
         go.SendMessage("OnMouseDown");
         go.SendMessage("OnMouseUp");
+    }
+
+    /// <summary>Taps the chest and closes its reward.</summary>
+    private static void OpenChest(Baoxiang box)
+    {
+        Tap(box.gameObject);
+        Play.Host.Frame();
+        ViewManager.Ins.close(ViewDef.UICommonPromptView);
     }
 
     private static IEnumerable<Baoxiang> Chests()
