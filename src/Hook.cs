@@ -132,8 +132,8 @@ public class Hook : MonoBehaviour
         for (var i = 0; i < points.Count; i++)
         {
             points[i].transform.localPosition = new Vector3(0, i * spacing, 0);
-            points[i].gameObject.SetActive(i <= num);
-            points[i].transform.localRotation = new Quaternion(0, 0, 0, 0);
+            points[i].gameObject.SetActive(i < num);
+            points[i].transform.localRotation = Quaternion.identity;
         }
         float rotateAngle = Vector2.Angle(targetPos - linePar.transform.position, Vector2.up);
         if (linePar.transform.position.x < targetPos.x)

@@ -45,9 +45,9 @@ public class LevelObject : MonoBehaviour
     /// </summary>
     public void Dull()
     {
-        // Turns off one random group and turns on the rest. Only active groups are found, so a
-        // group hidden by an earlier call stays hidden.
-        OriganGroup[] Proparr = Props.GetComponentsInChildren<OriganGroup>();
+        // Turns off one random group and turns on the rest. Hidden groups are found too, so a
+        // group hidden by an earlier call comes back.
+        OriganGroup[] Proparr = Props.GetComponentsInChildren<OriganGroup>(true);
         if (Proparr != null && Proparr.Length != 0)
         {
             int _index = Random.Range(0, Proparr.Length);

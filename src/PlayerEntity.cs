@@ -193,7 +193,7 @@ public class PlayerEntity : EntityBase
         // The result is the absolute angle from up, from 0 to 180. Up to 92 degrees, with the
         // player landed, counts as walkable, so near-level targets get a run and steeper ones get
         // a flight.
-        float angle = Mathf.Abs(GetAngle(targetPos, oriPos));
+        float angle = Mathf.Abs(GetAngle(pos, oriPos));
         // Beyond one unit the player keeps moving. Within it, the arrival step runs once, guarded
         // by isMotionStop.
         if (Vector3.Distance(transform.position, pos) > 1f)
@@ -226,7 +226,6 @@ public class PlayerEntity : EntityBase
     //飞
     public void Fly(float speed)
     {
-        currentState = EntityState.fly;
         // The angle doubles as speed with a floor of 90. Vertical speed builds at angle/2.5 per
         // second, so it climbs by at least 36 per second and is clamped to ±40. Horizontal speed
         // stays fixed at 40 times the direction.
@@ -276,6 +275,7 @@ public class PlayerEntity : EntityBase
         {
             PlayAni(EntityState.fly.ToString(), 0, null);
         }
+        currentState = EntityState.fly;
     }
     //跑
     public void Run()

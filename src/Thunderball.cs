@@ -24,7 +24,6 @@ public class Thunderball : OriganBase
         entity.PlayAni("action", 1, () =>
         {
             entity.PlayAni("operation", 0);
-            isMove = true;
             rig.gravityScale = 1;
         });
     }

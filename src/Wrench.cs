@@ -20,9 +20,11 @@ public class Wrench : OriganBase
             isAction = true;
             collision.transform.GetComponent<Hook>().isMove = false;
             collision.transform.GetComponent<Hook>().Follow = baoshi_1;
-            // eulerAngles.z lies in [0, 360), and only these four exact values pick an animation.
-            // The hook is stopped regardless of the angle.
-            if (transform.eulerAngles.z == 0)
+            // eulerAngles.z is rebuilt from the rotation and may be a little off (90.00001), so it is
+            // rounded to whole degrees. Only these four values pick an animation. The hook is stopped
+            // regardless of the angle.
+            int angle = Mathf.RoundToInt(transform.eulerAngles.z) % 360;
+            if (angle == 0)
             {
                 if (collision.transform.position.x < transform.position.x)
                 {
@@ -45,7 +47,7 @@ public class Wrench : OriganBase
                     });
                 }
             }
-            else if (transform.eulerAngles.z == 90)
+            else if (angle == 90)
             {
                 // At 90 degrees the local x axis points world up, so the side is decided by y.
                 if (collision.transform.position.y < transform.position.y)
@@ -67,7 +69,7 @@ public class Wrench : OriganBase
                     });
                 }
             }
-            else if (transform.eulerAngles.z == 180)
+            else if (angle == 180)
             {
                 // At 180 degrees local left faces world right, so the sides are swapped.
                 if (collision.transform.position.x < transform.position.x)
@@ -89,7 +91,7 @@ public class Wrench : OriganBase
                     });
                 }
             }
-            else if (transform.eulerAngles.z == 270)
+            else if (angle == 270)
             {
                 // At 270 degrees local left faces world up, hence the greater-than test.
                 if (collision.transform.position.y > transform.position.y)

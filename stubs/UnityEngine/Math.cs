@@ -178,6 +178,7 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
     }
 
     public partial struct Color

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -41,6 +42,12 @@ public class HookLevelTests : System.IDisposable
     static void Frames(int n, float dt = 0.02f)
     {
         for (int i = 0; i < n; i++) Engine.Frame(dt);
+    }
+
+    // The animation an entity plays now.
+    static string Ani(EntityBase entity)
+    {
+        return (string)typeof(EntityBase).GetField("aniName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(entity);
     }
 
     static GameObject Child(GameObject parent, string name, params System.Type[] components)
@@ -95,8 +102,14 @@ public class HookLevelTests : System.IDisposable
         joystick.OnDrag(new PointerEventData(null) { delta = new Vector2(0, 300) });
         Assert.Equal(100f, joystick.y, 3);
         player.hook.Shoot();
-        for (int i = 0; i < 200 && !player.isMotionStop; i++) Engine.Frame(0.02f);
+        string ani = null;
+        for (int i = 0; i < 200 && !player.isMotionStop; i++)
+        {
+            Engine.Frame(0.02f);
+            if (ani == null && player.currentState == EntityState.fly) ani = Ani(player);
+        }
 
+        Assert.Equal("fly", ani); // the first flying frame plays the flight
         Assert.True(player.isMotionStop);
         Assert.Equal(new Vector3(0, 9.5f, 0), player.hook.transform.position);
         Assert.True(Vector3.Distance(player.transform.position, player.hook.transform.position) <= 1f);
@@ -189,11 +202,27 @@ public class HookLevelTests : System.IDisposable
     }
 
     [Fact]
-    public void WrenchHoldsTheHookThenCutsTheLaser()
+    public void ThunderballWaitsForAContactAfterItsIntro()
+    {
+        NewPlayer(Vector3.zero);
+        GameObject ballGo = new GameObject("thunderball", typeof(Rigidbody2D), typeof(CircleCollider2D));
+        ballGo.transform.position = new Vector3(5, 3, 0);
+        ballGo.AddComponent<Thunderball>().speed = 20;
+        Frames(40); // the intro animation ends after 0.5 s
+
+        Assert.Equal(1f, ballGo.GetComponent<Rigidbody2D>().gravityScale);
+        Assert.Equal(new Vector3(5, 3, 0), ballGo.transform.position);
+    }
+
+    [Theory]
+    [InlineData(0f)]
+    [InlineData(90f)] // reads back as 90.00001
+    public void WrenchHoldsTheHookThenCutsTheLaser(float angle)
     {
         PlayerEntity player = NewPlayer(Vector3.zero);
         GameObject organ = new GameObject("wrench_organ", typeof(CapsuleCollider2D));
         organ.transform.position = new Vector3(2, 0, 0);
+        organ.transform.eulerAngles = new Vector3(0, 0, angle);
         GameObject gem = Child(Child(organ, "wrench"), "baoshi_1");
         Laser laser = new GameObject("laser").AddComponent<Laser>();
         Wrench wrench = organ.AddComponent<Wrench>();
@@ -256,6 +285,6 @@ public class HookLevelTests : System.IDisposable
         lo.Dull();
         Assert.Equal(1, groups.Count(g => !g.activeSelf));
         lo.Dull();
-        Assert.Equal(2, groups.Count(g => !g.activeSelf));
+        Assert.Equal(1, groups.Count(g => !g.activeSelf));
     }
 }
