@@ -157,7 +157,8 @@ public class GameScene : Scenebase
         //获取宝箱的默认生成点位
         Transform baoxiangPoints = ObjUtils.FindChild<Transform>(scene, "baoxiangPoints");
         // bxPoints survive map changes. Existing entries are pointed at the new map's points and
-        // extra ones are appended. Entries beyond the new count keep their old transforms.
+        // extra ones are appended. Entries beyond the new count are dropped once their chests are
+        // destroyed.
         if (bxPoints.Count > 0)
         {
             for (int i = 0; i < baoxiangPoints.childCount; i++)
@@ -189,6 +190,7 @@ public class GameScene : Scenebase
                 DestoryBx(i);
             }
         }
+        bxPoints.RemoveRange(baoxiangPoints.childCount, bxPoints.Count - baoxiangPoints.childCount);
 
         //生成宝箱
         BaseClass<PlayerManager>.Ins.Player.bxList.Clear();
@@ -278,7 +280,7 @@ public class GameScene : Scenebase
         // The 2D pos.y goes into z, and the height is fixed at 5.
         gold.transform.position = new Vector3(pos.x, 5, pos.y);
         gold.transform.localScale = new Vector3(3, 3, 3);
-        gold.transform.localRotation = new Quaternion(0, Random.Range(0, 180), 0, 0);
+        gold.transform.localRotation = Quaternion.Euler(0, Random.Range(0, 180), 0);
     }
 
     public override void Update()
@@ -387,7 +389,7 @@ public class BxPoint
         isCreate = true;
         // y is forced to 0, so the chest sits on the ground plane whatever the point's height.
         bxc.transform.position = new Vector3(point.position.x, 0, point.position.z);
-        bxc.transform.rotation = new Quaternion(0, Random.Range(-60, 60), 0, 0);
+        bxc.transform.rotation = Quaternion.Euler(0, Random.Range(-60, 60), 0);
         bxc.type = type;
         bxc.count = count;
         bxc.index = index;

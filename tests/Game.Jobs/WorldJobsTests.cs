@@ -150,10 +150,16 @@ public class WorldJobsTests
             player.CreateMiner(20, top); // the miner two of level 19 merge into
         }
         int miners = player.entitys.Count;
+        // As if this map had two chest points more than the next one.
+        int chestPoints = scene.bxPoints.Count;
+        scene.bxPoints.Add(new BxPoint(scene.bxPoints[0].point, chestPoints));
+        scene.bxPoints.Add(new BxPoint(scene.bxPoints[1].point, chestPoints + 1));
 
         GoMap("trs_mapitem2");
         Assert.Equal(2, PlayerPrefsManager.Mapid);
         Assert.Equal("scene2(Clone)", scene.home.parent.name);
+        Assert.Equal(scene.home.parent.Find("baoxiangPoints").childCount, scene.bxPoints.Count);
+        Assert.All(scene.bxPoints, p => Assert.True(p.point != null));
         Assert.Equal(miners, player.entitys.Count);
         Assert.True(Play.Shown(ViewDef.UIMainView) && Play.Shown(ViewDef.UITopInfoView));
         Assert.False(Play.Shown(ViewDef.UIMapView));
