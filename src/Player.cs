@@ -3,6 +3,7 @@ using DG.Tweening;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Numerics;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -509,7 +510,7 @@ public class Player
                     else
                     {
 
-                        if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate)))
+                        if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
                         {
                             Action confirmAction = () =>
                             {
@@ -1145,12 +1146,12 @@ public class Player
         if (randomRewardCount.random_gold < int.Parse(RandomConfig.Get(2).rewardRate)
         || randomRewardCount.random_diamond < int.Parse(RandomConfig.Get(3).rewardRate))
         {
-            if (RandomUtil.Probability(float.Parse(RandomConfig.Get(1).rewardRate)) && randomRewardList.Count < 5)
+            if (RandomUtil.Probability(float.Parse(RandomConfig.Get(1).rewardRate, CultureInfo.InvariantCulture)) && randomRewardList.Count < 5)
             {
 
                 if (randomRewardCount.random_diamond < int.Parse(RandomConfig.Get(3).rewardRate))
                 {
-                    if (RandomUtil.Probability(float.Parse(RandomConfig.Get(4).rewardRate)))
+                    if (RandomUtil.Probability(float.Parse(RandomConfig.Get(4).rewardRate, CultureInfo.InvariantCulture)))
                     {
                         var value = RandomConfig.Get(5).rewardRate.Split(',');
                         gold = UnityEngine.Random.Range(int.Parse(value[0]), int.Parse(value[1])).ToString();
@@ -1159,7 +1160,7 @@ public class Player
                     else if (randomRewardCount.random_gold < int.Parse(RandomConfig.Get(2).rewardRate))
                     {
                         var value = RandomConfig.Get(6).rewardRate.Split(',');
-                        float multipleInt = UnityEngine.Random.Range(float.Parse(value[0]), float.Parse(value[1]));
+                        float multipleInt = UnityEngine.Random.Range(float.Parse(value[0], CultureInfo.InvariantCulture), float.Parse(value[1], CultureInfo.InvariantCulture));
                         gold = ((BigInteger)((float)minerCost.GetSecondIncome() * multipleInt)).ToString();
                         str = "COINS";
                     }
@@ -1167,7 +1168,7 @@ public class Player
                 else
                 {
                     var value = RandomConfig.Get(6).rewardRate.Split(',');
-                    float multipleInt = UnityEngine.Random.Range(float.Parse(value[0]), float.Parse(value[1]));
+                    float multipleInt = UnityEngine.Random.Range(float.Parse(value[0], CultureInfo.InvariantCulture), float.Parse(value[1], CultureInfo.InvariantCulture));
                     gold = ((BigInteger)((float)minerCost.GetSecondIncome() * multipleInt)).ToString();
                     str = "COINS";
                 }

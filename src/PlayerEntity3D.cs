@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Numerics;
 using UnityEngine;
 using UnityEngine.UI;
@@ -629,10 +630,10 @@ public class PlayerEntity3D:MonoBehaviour
                 // instead of merging.
                 if (targetEntity.id == id&&id < CharacterConfig.config.datas[CharacterConfig.config.datas.Count-1].id)
                 {
-                    // rewardRate is parsed with the current culture and must hold a float. On a
-                    // hit, the choice view offers both merge variants; otherwise a plain merge
-                    // runs.
-                    if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate)))
+                    // rewardRate is read as the table writes it (a dot before the decimals),
+                    // whatever the device's locale. On a hit, the choice view offers both merge
+                    // variants; otherwise a plain merge runs.
+                    if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
                     {
                         // The target index is copied now because targetEntity can change or be
                         // cleared before the view runs an action. this.index is still read when

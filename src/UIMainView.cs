@@ -1,4 +1,5 @@
 using DG.Tweening;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -655,7 +656,7 @@ public class UIMainView : BaseEuiView
                 string[] str2 = str.Split(',');
                 // Config 9 holds "min,max" separated by a comma. The multiplier mu is drawn from
                 // that range.
-                mu = UnityEngine.Random.Range(float.Parse(str2[0]), float.Parse(str2[1]));
+                mu = UnityEngine.Random.Range(float.Parse(str2[0], CultureInfo.InvariantCulture), float.Parse(str2[1], CultureInfo.InvariantCulture));
             }
 
             CostItem cost = BaseClass<PlayerManager>.Ins.Player.MinerCost.GetCost(level);

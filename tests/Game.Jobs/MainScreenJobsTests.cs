@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Numerics;
@@ -142,7 +143,17 @@ public class MainScreenJobsTests
         PlayerEntity3D to = Miner(player, 1);
         int fromIndex = from.index, toIndex = to.index;
 
-        SkinOffer(false, () => Drag(from, to.gameObject));
+        // On a comma locale the offer keeps the table's rate: read in German, "0.000001" would be 1, an offer every time.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            SkinOffer(false, () => { RandomConfig.Get(7).rewardRate = "0.000001"; Drag(from, to.gameObject); });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         Assert.Equal(0, player.roleList[fromIndex]);
         Assert.Equal(2, player.roleList[toIndex]);
