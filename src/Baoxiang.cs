@@ -11,12 +11,12 @@ public class Baoxiang : MonoBehaviour {
         if (!InputUtil.IsPointerOverGameObject(Input.mousePosition)) {
             var tips = new CommonPromptTips();
             tips.isShowAd = true;
-            // The float is truncated to a BigInteger, so "12.7" gives 12.
-            tips.count = new BigInteger(float.Parse(count));
+            // count is a whole number as written by BigInteger, so it is read back exactly.
+            tips.count = BigInteger.Parse(count);
             tips.mult = (BigInteger) 1;
             tips.optType = OptType.VIDEO_AD;
             tips.adsIndex = AdsIndex.TreasureChest;
-            // The reward goes out before the prompt opens, using the truncated amount.
+            // The reward goes out before the prompt opens.
             BaseClass<PlayerManager>.Ins.Player.OpenBox(type, tips.count.ToString(), index);
             tips.entAction = () => {
                 BaseClass<ViewManager>.Ins.close(ViewDef.UICommonPromptView);
