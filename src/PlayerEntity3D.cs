@@ -135,7 +135,7 @@ public class PlayerEntity3D:MonoBehaviour
 
             go1.transform.localPosition = Vector3.zero;
 
-            go1.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+            go1.transform.localRotation = Quaternion.identity;
 
             go1.transform.localScale = Vector3.one;
            
@@ -144,7 +144,7 @@ public class PlayerEntity3D:MonoBehaviour
 
             go2.transform.localPosition = Vector3.zero;
 
-            go2.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+            go2.transform.localRotation = Quaternion.identity;
 
             go2.transform.localScale = Vector3.one;
 
