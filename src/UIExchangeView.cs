@@ -155,11 +155,11 @@ public class UIExchangeView:BaseEuiView
                 // recordInfos for the pending check on the next click.
                 PlayerManager.Ins.Player.GetRecordInfo(() =>
                 {
+                    PlayerManager.Ins.Player.AddDiamand(-config.exchangeCount);
                     UpdateExchange();
                     TextTips textTips = new TextTips();
                     textTips.strWords = 141;
                     ViewManager.Ins.open(ViewDef.UIBigPromptView, TipsType.Text, textTips);
-                    PlayerManager.Ins.Player.AddDiamand(-config.exchangeCount);
                 });
             });
             

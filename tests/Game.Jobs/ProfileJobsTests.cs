@@ -67,6 +67,8 @@ public class ProfileJobsTests
         RecordReceiveData record = p.recordInfos.records[0];
         Assert.Equal(1, record.status);
         Assert.Equal(0.5, record.money, 3);
+        // The screen shows the balance after the gems are taken.
+        Assert.Equal(p.Diamond.ToString(), Play.Text("UIExchangeView/txt_zuanshicount"));
         Play.Do("press UIExchangeView/btn_close");
         Play.Do("press UIPlayerView/btn_return");
     }
