@@ -120,7 +120,10 @@ public class UISignView : BaseEuiView
                     SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.SetRed);
                     //获取签到奖励信息
                     SignConfig config = SignConfig.Get(PlayerManager.Ins.Player.signInfos.signCount);
-                    PlayerManager.Ins.Player.AddDiamand(config.rewardCount);
+                    if (config.rewardType == 1)
+                        PlayerManager.Ins.Player.AddGold((float)config.rewardCount);
+                    else
+                        PlayerManager.Ins.Player.AddDiamand(config.rewardCount);
                     //显示提示面板
                     CommonPromptTips tips = new CommonPromptTips();
 

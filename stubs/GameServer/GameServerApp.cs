@@ -328,7 +328,7 @@ namespace GameServer
             p.Add("recycle_miner", (int?)data["recycleCount"] ?? 0);
         }
 
-        /// <summary> Once a day, up to the number of sign-in days; pays that day's reward in diamonds as the game does. </summary>
+        /// <summary> Once a day, up to the number of sign-in days; pays a diamond day's reward (a gold day's gold comes with the sync). </summary>
         private bool Sign(PlayerState p, DateTime now)
         {
             JArray days = Rows("sign");
@@ -336,7 +336,7 @@ namespace GameServer
             p.signCount++;
             p.lastSignDay = now.Date;
             JToken day = Row(days, p.signCount);
-            if (day != null) p.diamond += (int)day["rewardCount"];
+            if (day != null && (int)day["rewardType"] == 2) p.diamond += (int)day["rewardCount"];
             return true;
         }
 

@@ -77,6 +77,31 @@ public class DailyJobsTests
     }
 
     [Fact]
+    public void SignInOnAGoldDayPaysGold()
+    {
+        Player player = NextDay();
+        SignConfig config = SignConfig.Get(player.signInfos.signCount + 1);
+        int type = config.rewardType;
+        int diamonds = player.Diamond;
+        BigInteger gold = player.Gold;
+        config.rewardType = 1;
+        try
+        {
+            Play.Do("press btn_qiandao");
+            Play.Do("press UISignView/btn_sign");
+            Assert.True(Play.Until(() => Play.Shown(ViewDef.UICommonPromptView), 10));
+        }
+        finally
+        {
+            config.rewardType = type;
+        }
+        Assert.True(player.Gold >= gold + config.rewardCount);
+        Assert.Equal(diamonds, player.Diamond);
+        Play.CloseReward();
+        Play.Do("press UISignView/btn_close");
+    }
+
+    [Fact]
     public void SignInEndsAfterTheSeventhDayAndStartsOverTheDayAfter()
     {
         Player player = Play.LoggedIn();
