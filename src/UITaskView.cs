@@ -167,7 +167,7 @@ public class UITaskView : BaseEuiView
     }
     /// <summary>
     /// Advances tasks matching a label. "gametask" adds a completed record for the type-2 task
-    /// whose aim equals the player's max level, then stops. Any other label adds one to the
+    /// whose aim equals the player's max level, unless it has one already, then stops. Any other label adds one to the
     /// progress of each matching incomplete task, and marks it complete once the progress reaches
     /// its aim. A second label is then handled in the same way through one recursive call.
     /// </summary>
@@ -177,7 +177,8 @@ public class UITaskView : BaseEuiView
         {
             if (tasklabel.Equals("gametask"))
             {
-                if (PlayerManager.Ins.Player.MaxLevel == item.aims && item.taskType == 2)
+                if (PlayerManager.Ins.Player.MaxLevel == item.aims && item.taskType == 2
+                    && !PlayerManager.Ins.Player.TaskInfos.Exists(t => t.taskId == item.id))
                 {
                     TaskInfoReceiveData taskInfoReceiveData = new TaskInfoReceiveData();
                     taskInfoReceiveData.playerId = PlayerManager.Ins.Player.Uid;

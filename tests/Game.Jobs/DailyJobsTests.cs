@@ -295,6 +295,31 @@ public class DailyJobsTests
         Play.Do("press UITaskView/btn_close");
     }
 
+    [Fact]
+    public void AGameTaskReachedIsRecordedOnceWhenReportedAgain()
+    {
+        Player player = Play.LoggedIn();
+        TaskConfig task = TaskConfig.config.datas.Last(t => t.taskType == 2);
+        int aims = task.aims;
+        task.aims = player.MaxLevel;
+        try
+        {
+            for (int reports = 0; reports < 2; reports++)
+            {
+                EventMgrHelper.Ins.PushEvent(EventDef.UpdateTask, -1, -1, "gametask");
+                Play.Host.Frame();
+            }
+        }
+        finally
+        {
+            task.aims = aims;
+        }
+        Assert.Single(player.TaskInfos, t => t.taskId == task.id);
+        bool read = false;
+        player.GeTaskInfo(() => read = true);
+        Assert.True(Play.Until(() => read, 10));
+    }
+
     /// <summary>
     /// The game server moves to noon of its next day, and the game reads its daily state (sign-in,
     /// tasks, side jobs, progress) as it does at start.
