@@ -14,6 +14,8 @@ public class ExchangeItem
     private Image img_newgray;
     private Text txt_new;
     private Image img_duihao;
+    private Color exrmbColor;
+    private Color spzuanshicountColor;
 
     public GameObject entity;
     public Transform parent;
@@ -34,6 +36,8 @@ public class ExchangeItem
         img_newgray = ObjUtils.FindChild<Image>(img_new.transform, "img_newgray");
         txt_new = ObjUtils.FindChild<Text>(img_new.transform, "txt_new");
         img_duihao = ObjUtils.FindChild<Image>(entity.transform, "img_duihao");
+        exrmbColor = txt_exrmb.color;
+        spzuanshicountColor = txt_spzuanshicount.color;
 
         txt_new.text= StrUtils.GetStr(53);
         // The lambda reads config when clicked, not when added, so it always sends the id of the
@@ -64,6 +68,8 @@ public class ExchangeItem
         img_new.gameObject.SetActive(this.config.isNew);
         img_newgray.gameObject.SetActive(false);
         img_excountgray.gameObject.SetActive(false);
+        txt_exrmb.color = exrmbColor;
+        txt_spzuanshicount.color = spzuanshicountColor;
         // Stays true unless this is an isNew entry and some player record with the same money has
         // status 1 or 2. Matching is by money, not by id.
         IsCanSec = true;

@@ -74,6 +74,26 @@ public class ProfileJobsTests
     }
 
     [Fact]
+    public void ANewPlayerOptionTurnedDownInReviewIsNoLongerGreyed()
+    {
+        Player p = Play.LoggedIn();
+        Exchanged(p, 0);
+        Play.Host.Run(0.5f);
+        p.recordInfos.records.First(r => r.status == 1).status = 3; // as /exchange/list gives it after a refusal
+        Play.Do("press UIExchangeView/btn_close");
+        Play.Do("press btn_tixian");
+
+        Text[] prices = GameHost.Find("UIExchangeView/trs_excountlist").GetComponentsInChildren<Text>()
+            .Where(t => t.name == "txt_exrmb").ToArray();
+        Assert.Equal(prices[1].color, prices[0].color);
+        bool read = false;
+        p.GetRecordInfo(() => read = true);
+        Assert.True(Served(() => read));
+        Play.Do("press UIExchangeView/btn_close");
+        Play.Do("press UIPlayerView/btn_return");
+    }
+
+    [Fact]
     public void ExchangeIsRefusedWhenShortOfDiamondsOrWhileOneIsPending()
     {
         Player p = Play.LoggedIn();
