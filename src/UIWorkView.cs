@@ -175,11 +175,11 @@ public class UIWorkView : BaseEuiView
             if (!PlayerManager.Ins.Player.WorkInfos[0].isComplete)
             {
                 txt_status.text = StrUtils.GetStr(73);
+                UpdateWorkTime();
             }
             else
             {
                 txt_status.text = StrUtils.GetStr(72);
-                UpdateWorkTime();
             }
 
             // The receive button stays visible until the reward has been collected, even while the
