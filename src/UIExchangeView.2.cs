@@ -45,6 +45,8 @@ public class ExchangeItem
         entity.GetComponent<Button>().onClick.AddListener(() =>
         {
             SingletonObject<AudioController>.Ins.PlayEffect("click");
+            // A greyed entry cannot be picked.
+            if (!IsCanSec) return;
             SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.ExchangeSelect, config.id);
         });
 

@@ -138,8 +138,10 @@ public class UIExchangeView:BaseEuiView
                     return;
                 }
             }
-            // Uses whichever amount was last picked through ExchangeSelect.
+            // Uses whichever amount was last picked through ExchangeSelect; with none picked the
+            // click does nothing.
             var config = ExchangeConfig.Get(exchangeSelectId);
+            if (config == null) return;
             // The amount is refused when the configured gem cost is more than the current balance;
             // an equal balance is allowed.
             if(config.exchangeCount>PlayerManager.Ins.Player.Diamond){
@@ -229,6 +231,8 @@ public class UIExchangeView:BaseEuiView
             }
         }
 
+        // Each item's refresh clears its check mark, so the pick is cleared with them.
+        exchangeSelectId = -1;
         // The scene button is only a template for clones and is never shown itself.
         btn_excountitem.gameObject.SetActive(false);
         // Items are pooled by index: existing ones are reused and new ones are cloned only when
