@@ -17,8 +17,7 @@ public class UIMapView:BaseEuiView
 
     public List<MapItem> mapItems = new List<MapItem>();
     /// <summary>
-    /// Stays at its last value across close and reopen, so SelectMap ignores a click on that same
-    /// index even though Update cleared its highlight.
+    /// Cleared with the highlights on every refresh, so a reopened popup starts with nothing selected.
     /// </summary>
     public int selindex = -1;
     #endregion
@@ -88,6 +87,7 @@ public class UIMapView:BaseEuiView
                 item.SetActive(false);
             }
         }
+        selindex = -1;
 
         // Items are created once per child and reused on later opens, so list position i always
         // matches child i and Update(i) sets index to i.

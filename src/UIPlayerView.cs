@@ -156,9 +156,9 @@ public class UIPlayerView : BaseEuiView
         btn_sub.onClick.AddListener(() =>
         {
             SingletonObject<AudioController>.Ins.PlayEffect("click");
-            // An entry equal to the shown code text is not sent; a text prompt (string 152) opens
+            // An entry equal to the player's own code is not sent; a text prompt (string 152) opens
             // instead.
-            if (inp_yaoqingma.text.Equals(txt_code.text))
+            if (inp_yaoqingma.text.Equals(BaseClass<PlayerManager>.Ins.Player.inviteCode))
             {
                 TextTips textTips = new TextTips();
                 textTips.strWords = 152;
@@ -176,8 +176,8 @@ public class UIPlayerView : BaseEuiView
         });
         btn_copy.onClick.AddListener(() =>
         {
-            // Copies the displayed text exactly as set in open.
-            APP.Copy(txt_code.text);
+            // Copies the code alone, without the label's prefix.
+            APP.Copy(BaseClass<PlayerManager>.Ins.Player.inviteCode);
         });
     }
 
@@ -191,8 +191,6 @@ public class UIPlayerView : BaseEuiView
     {
         base.open( args);
         txt_name.text = BaseClass<PlayerManager>.Ins.Player.Name;
-        // Both the copy button and the check in btn_sub read this text, so changing its format
-        // changes what they see.
         txt_code.text = StrUtils.GetStr(40) + ":" + BaseClass<PlayerManager>.Ins.Player.inviteCode;
         LoadUtils.SetImage(BaseClass<PlayerManager>.Ins.Player.Icon, img_icon);
         // During the guide, step 12 reaches this screen, and a one-off timer then opens guide step

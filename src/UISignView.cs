@@ -170,7 +170,7 @@ public class UISignView : BaseEuiView
         SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.SetRed);
         // The template row stays hidden. Only the clones in signItems are shown.
         trs_signitem.gameObject.SetActive(false);
-        if(PlayerManager.Ins.Player.signInfos.isTodaySigned)
+        if(PlayerManager.Ins.Player.signInfos != null && PlayerManager.Ins.Player.signInfos.isTodaySigned)
         {
             txt_sign.text = StrUtils.GetStr(36);
         }
@@ -267,7 +267,7 @@ public class SignItem
         img_zuanshi.gameObject.SetActive(this.config.rewardType == 2 && !(this.config.id == 7));
         // Days up to the current sign-in count are marked as collected with a tick and a muted
         // colour. Later days show their day number.
-        if (this.config.id <= PlayerManager.Ins.Player.signInfos.signCount)
+        if (PlayerManager.Ins.Player.signInfos != null && this.config.id <= PlayerManager.Ins.Player.signInfos.signCount)
         {
             txt_recstatus.color = ColorTool.GetColor("#8C7171");
             txt_recstatus.text = StrUtils.GetStr(36);

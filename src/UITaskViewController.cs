@@ -174,7 +174,7 @@ public class TaskItem
         }
 
         // No TaskInfo yet: type 1 shows zero progress, and other types measure progress against
-        // the player's MaxLevel.
+        // the player's MaxLevel, clamped to the aim as type 1 is.
         if (this.config.taskType == 1)
         {
             status = 2;
@@ -184,9 +184,9 @@ public class TaskItem
         else
         {
             status = 2;
-            txt_progress.text = $"{BaseClass<PlayerManager>.Ins.Player.MaxLevel}/{this.config.aims}";
+            txt_progress.text = $"{Mathf.Min(BaseClass<PlayerManager>.Ins.Player.MaxLevel, this.config.aims)}/{this.config.aims}";
             img_tiao.transform.localScale =
-                new Vector3((float) BaseClass<PlayerManager>.Ins.Player.MaxLevel / (float) this.config.aims, 1, 1);
+                new Vector3(Mathf.Min((float) BaseClass<PlayerManager>.Ins.Player.MaxLevel / (float) this.config.aims, 1), 1, 1);
         }
 
 
