@@ -77,6 +77,31 @@ public class DailyJobsTests
     }
 
     [Fact]
+    public void SignInOnAGoldDayPaysGold()
+    {
+        Player player = NextDay();
+        SignConfig config = SignConfig.Get(player.signInfos.signCount + 1);
+        int type = config.rewardType;
+        int diamonds = player.Diamond;
+        BigInteger gold = player.Gold;
+        config.rewardType = 1;
+        try
+        {
+            Play.Do("press btn_qiandao");
+            Play.Do("press UISignView/btn_sign");
+            Assert.True(Play.Until(() => Play.Shown(ViewDef.UICommonPromptView), 10));
+        }
+        finally
+        {
+            config.rewardType = type;
+        }
+        Assert.True(player.Gold >= gold + config.rewardCount);
+        Assert.Equal(diamonds, player.Diamond);
+        Play.CloseReward();
+        Play.Do("press UISignView/btn_close");
+    }
+
+    [Fact]
     public void SignInEndsAfterTheSeventhDayAndStartsOverTheDayAfter()
     {
         Player player = Play.LoggedIn();
@@ -268,6 +293,31 @@ public class DailyJobsTests
         Assert.Null(GameHost.Find("UITaskView/scr_daytasklist"));
         Assert.Contains(StrUtils.GetStr(TaskConfig.config.datas.First(t => t.taskType == 2).name), GameHost.Show("scr_gametasklist"));
         Play.Do("press UITaskView/btn_close");
+    }
+
+    [Fact]
+    public void AGameTaskReachedIsRecordedOnceWhenReportedAgain()
+    {
+        Player player = Play.LoggedIn();
+        TaskConfig task = TaskConfig.config.datas.Last(t => t.taskType == 2);
+        int aims = task.aims;
+        task.aims = player.MaxLevel;
+        try
+        {
+            for (int reports = 0; reports < 2; reports++)
+            {
+                EventMgrHelper.Ins.PushEvent(EventDef.UpdateTask, -1, -1, "gametask");
+                Play.Host.Frame();
+            }
+        }
+        finally
+        {
+            task.aims = aims;
+        }
+        Assert.Single(player.TaskInfos, t => t.taskId == task.id);
+        bool read = false;
+        player.GeTaskInfo(() => read = true);
+        Assert.True(Play.Until(() => read, 10));
     }
 
     /// <summary>
