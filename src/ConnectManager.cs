@@ -89,7 +89,8 @@ public class ConnectManager : SingletonObject<ConnectManager>
         {
             Debug.Log("Mytimer_tick：" + ex);
         }
-        if (rs == null)
+        // A failed call (the link lost or timed out) counts as no reply.
+        if (rs == null || rs.GetError() != null)
         {
             isConnected = false;
             Debug.LogError("rs==null Connection failuer!");

@@ -1262,7 +1262,7 @@ public class Player
 
         if (typeStr.Equals("COINS"))
         {
-            AddGold(float.Parse(count));
+            AddGold(BigInteger.Parse(count));
         }
         else if (typeStr.Equals("DIAMOND"))
         {
@@ -1417,7 +1417,7 @@ public class Player
             {
                 SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
                 GetRecordInfo(null);
-                if (action != null)
+                if (action != null && !string.IsNullOrEmpty(str))
                     action.Invoke();
             };
             SingletonObject<EventMgrHelper>.Ins.PushEventEx(EventDef.Callback, callback);
@@ -1449,6 +1449,12 @@ public class Player
                         CommonPromptTips tips = new CommonPromptTips();
                         tips.isShowAd = false;
                         tips.count = 1000;
+                        tips.cleAction = () =>
+                        {
+
+                            SingletonObject<EventMgrHelper>.Ins.PushEvent(EventDef.AttributeChange);
+
+                        };
                         BaseClass<ViewManager>.Ins.open(ViewDef.UICommonPromptView, TipsType.Diamand1, tips);
                         BaseClass<PlayerManager>.Ins.Player.AddDiamand(1000);
                     };
