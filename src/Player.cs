@@ -521,7 +521,8 @@ public class Player
                     else
                     {
 
-                        if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
+                        //跳两级的合成需要那一级存在
+                        if (CharacterConfig.Get(from.id + 2) != null && RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
                         {
                             Action confirmAction = () =>
                             {

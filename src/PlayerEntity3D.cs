@@ -632,8 +632,8 @@ public class PlayerEntity3D:MonoBehaviour
                 {
                     // rewardRate is read as the table writes it (a dot before the decimals),
                     // whatever the device's locale. On a hit, the choice view offers both merge
-                    // variants; otherwise a plain merge runs.
-                    if (RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
+                    // variants, when the level two up exists; otherwise a plain merge runs.
+                    if (CharacterConfig.Get(id + 2) != null && RandomUtil.Probability(float.Parse(RandomConfig.Get(7).rewardRate, CultureInfo.InvariantCulture)))
                     {
                         // The target index is copied now because targetEntity can change or be
                         // cleared before the view runs an action. this.index is still read when
