@@ -476,6 +476,8 @@ public class Player
                 from.Run();
             if (to != null)
                 to.Run();
+            //未回答的合成界面不再挡住下次自动合成
+            isWait = true;
         }
         isAuto = auto;
     }
