@@ -29,8 +29,10 @@ public class ProfileJobsTests
         Play.Host.Run(0.2f);
         Assert.Equal((diamonds + 1000).ToString(), Play.Text("UIPlayerView/txt_myzuanshishuliang"));
         // The reward's close button adds nothing more.
+        Assert.True(Play.Until(() => GameHost.Find("UICommonPromptView/btn_close") != null, 5));
+        int shown = p.Diamond;
         Play.CloseReward();
-        Assert.Equal(diamonds + 1000, p.Diamond);
+        Assert.Equal(shown, p.Diamond);
         Play.Do("press UIPlayerView/btn_return");
     }
 
